@@ -1,0 +1,4 @@
+namespace MatchRemoveGame2NameSpace
+{
+    public delegate void ScoreEventHandler(object sender, ScoreEventArgs e);
+}
