@@ -11,6 +11,7 @@ using Microsoft.Xna.Framework.Media;
 using System.IO.IsolatedStorage;
 using System.Xml.Serialization;
 using MatchRemoveGame2NameSpace.Screens;
+using GamePlayScreen = MatchRemoveGame2NameSpace.Screens.GamePlayScreen;
 
 
 namespace MatchRemoveGame2NameSpace
@@ -84,7 +85,7 @@ namespace MatchRemoveGame2NameSpace
               }
 
               XmlSerializer serializer = new XmlSerializer(typeof(LevelScoreList));
-              using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.OpenOrCreate, isoFile)))
+              using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.Create, isoFile)))
               {
                   serializer = new XmlSerializer(typeof(LevelScoreList));
                   serializer.Serialize(writer, scorelist);
@@ -138,12 +139,12 @@ namespace MatchRemoveGame2NameSpace
         {
             switch (packNum)
             {
-                case 1: return Localization.String_Pack_RumilusOffice;
+                case 1: return Localization.String_Pack_RenlevanOffice;
                 case 2: return Localization.String_Pack_LazyLab;
                 case 3: return Localization.String_Pack_StaffSergeant;
                 case 4: return Localization.String_Pack_UraniumUndertaker;
                 case 5: return Localization.String_Pack_FunnyForester;
-                case 6: return Localization.String_Pack_RumilusRoyale;
+                case 6: return Localization.String_Pack_RenlevanRoyale;
                 default: return " ";
             }
         }
@@ -247,7 +248,7 @@ namespace MatchRemoveGame2NameSpace
 
 
           //Save the xml file that contains your data in the isolated storage.
-          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.OpenOrCreate, isoFile)))
+          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.Create, isoFile)))
           {
               XmlSerializer serializer = new XmlSerializer(typeof(GamePlayScreen.Level));
               serializer.Serialize(writer, levelData);
@@ -412,7 +413,7 @@ namespace MatchRemoveGame2NameSpace
           IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication();
 
           XmlSerializer serializer = new XmlSerializer(typeof(LevelScoreList));
-          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.OpenOrCreate, isoFile)))
+          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.Create, isoFile)))
           {
               serializer = new XmlSerializer(typeof(LevelScoreList));
               serializer.Serialize(writer, scorelist);
@@ -454,7 +455,7 @@ namespace MatchRemoveGame2NameSpace
           IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication();
 
           XmlSerializer serializer = new XmlSerializer(typeof(LevelScoreList));
-          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.OpenOrCreate, isoFile)))
+          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.Create, isoFile)))
           {
               serializer = new XmlSerializer(typeof(LevelScoreList));
               serializer.Serialize(writer, scorelist);
@@ -475,7 +476,7 @@ namespace MatchRemoveGame2NameSpace
           IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication();
 
           XmlSerializer serializer = new XmlSerializer(typeof(LevelScoreList));
-          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.OpenOrCreate, isoFile)))
+          using (TextWriter writer = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.Create, isoFile)))
           {
               serializer = new XmlSerializer(typeof(LevelScoreList));
               serializer.Serialize(writer, scorelist);

@@ -34,6 +34,7 @@ namespace MatchRemoveGame2NameSpace
             {
                 Button b = MenuButtons[i];
                 b.Position = new Vector2(x - b.Size.X / 2, position.Y);
+                b.SetTapArea();
 
                 // move down for next entry
                 position.Y += b.Size.Y * 1;

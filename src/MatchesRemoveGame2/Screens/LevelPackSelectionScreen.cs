@@ -208,6 +208,7 @@ namespace MatchRemoveGame2NameSpace.Screens
 
 		private void levelPackButton_Locked(object sender, EventArgs e)
 		{
+			ScreenManager.AddScreen(new PurchaseScreen(), ControllingPlayer);
 		}
 
 		// Marketplace
