@@ -174,15 +174,15 @@ namespace MatchRemoveGame2NameSpace
         /// <param name="gameTime">Game time snapshot</param>
         public override void Update(GameTime gameTime)
         {
+            //Update current time
+            currentMilliseconds += gameTime.ElapsedGameTime.Milliseconds;
+
             //Only update every third time
             if (++updateFilter % 3 == 0)
             {
                 bool checkQueue;
                 //Too expensive to check the queue in all update cycles: control flag
                 checkQueue = false;
-
-                //Update current time
-                currentMilliseconds += gameTime.ElapsedGameTime.Milliseconds;
 
                 //Clean up sound lists if there are sounds
                 if (activeSoundList.Count > 0)

@@ -7,6 +7,9 @@ using System.Reflection;
 using System.Threading;
 using Microsoft.Phone.Shell;
 using GameStateManagement;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
 using MatchRemoveGame2NameSpace;
 using Xunit;
 
@@ -111,6 +114,44 @@ namespace Collapsticks.Tests
                 for (int i = 0; i < count; i++)
                     Game.RunOneFrame();
             });
+        }
+
+        /// <summary>
+        /// Hands one frame of input to the topmost screen that has the input, as the
+        /// ScreenManager does with what the touch screen and the Back key give it.
+        /// </summary>
+        public void Input(Action<InputState> fill)
+        {
+            Do(() =>
+            {
+                InputState input = new InputState();
+                fill(input);
+                GameScreen screen = ScreenManager.GetScreens().Last(s =>
+                    s.ScreenState == ScreenState.TransitionOn || s.ScreenState == ScreenState.Active);
+                screen.HandleInput(new GameTime(), input);
+            });
+        }
+
+        /// <summary>A finger on the screen at (x, y) in the given state, with no gesture.</summary>
+        public void Touch(TouchLocationState state, float x, float y)
+        {
+            Input(input => input.TouchState = new TouchCollection(new[] { new TouchLocation(1, state, new Vector2(x, y)) }));
+        }
+
+        /// <summary>A tap at (x, y): the tap gesture and the finger's release.</summary>
+        public void Tap(float x, float y)
+        {
+            Input(input =>
+            {
+                input.Gestures.Add(new GestureSample(GestureType.Tap, TimeSpan.Zero, new Vector2(x, y), Vector2.Zero, Vector2.Zero, Vector2.Zero));
+                input.TouchState = new TouchCollection(new[] { new TouchLocation(1, TouchLocationState.Released, new Vector2(x, y)) });
+            });
+        }
+
+        /// <summary>The phone's Back button (Escape here).</summary>
+        public void Back()
+        {
+            Input(input => input.CurrentKeyboardStates[0] = new KeyboardState(Keys.Escape));
         }
 
         public void Dispose()

@@ -105,6 +105,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             this.selectedTexture = matchSelectedTexture;
             this.shadowTexture = matchShadowTexture;
             this.burnTexture = burnedTexture;
+            ClearAnimEndEvent();
             this.anim_end_event += burnedEventHandler;
             this.hint = hint;
 

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameStateManagement;
+using MatchRemoveGame2NameSpace;
+using MatchRemoveGame2NameSpace.Screens;
+using Xunit;
+
+namespace Collapsticks.Tests
+{
+    [Collection("Game")]
+    public class MenuTests
+    {
+        readonly GameFixture game;
+
+        public MenuTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        ILevelHandler Levels()
+        {
+            return (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
+        }
+
+        [Fact]
+        public void MainMenuSwitchesTheSoundOpensPacksAndAwardsAndBackExits()
+        {
+            GameFixture.ClearStorage();
+            game.Restart();
+            PhoneMainMenuScreen menu = new PhoneMainMenuScreen();
+            ScreenSteps.Show(game, menu);
+            IList<Button> buttons = ScreenSteps.Buttons(game, menu);   // play, awards, sounds
+
+            ScreenSteps.Tap(game, buttons[2]);
+            Assert.False(game.Do(() => ((IAudioPolicy)game.Game.Services.GetService(typeof(IAudioPolicy))).GetSoundState()));
+            Assert.False(game.Do(() => new LevelHandler().getScoreList().soundsOn));   // as highscores.xml has it
+            ScreenSteps.Tap(game, buttons[2]);
+            Assert.True(game.Do(() => new LevelHandler().getScoreList().soundsOn));
+
+            ScreenSteps.Tap(game, buttons[0]);
+            ScreenSteps.Until<LevelPackSelectionScreen>(game);
+
+            menu = new PhoneMainMenuScreen();
+            ScreenSteps.Show(game, menu);
+            ScreenSteps.Tap(game, ScreenSteps.Buttons(game, menu)[1]);
+            ScreenSteps.Until<AwardScreen>(game);
+
+            ScreenSteps.Show(game, new PhoneMainMenuScreen());
+            bool exiting = false;
+            game.Do(() => game.Game.Exiting += (s, e) => exiting = true);
+            game.Back();
+            game.Frames(1);
+            Assert.True(exiting);
+            game.Restart();
+        }
+
+        [Fact]
+        public void LevelSelectionOpensScoredLevelsAndTheNextThroughLoadingAndBackGoesToPacks()
+        {
+            game.Do(() =>
+            {
+                Levels().clearScores();
+                Levels().setScore(1, 1, 1);
+                Levels().setScore(1, 2, 3);
+            });
+            LevelSelectionScreen select = new LevelSelectionScreen(1);
+            ScreenSteps.Show(game, select);
+            List<LevelButton> buttons = ScreenSteps.Buttons(game, select).Cast<LevelButton>().ToList();
+            Assert.Equal(20, buttons.Count);
+            Assert.Equal(Enumerable.Range(1, 20).Select(level => level > 3), game.Do(() => buttons.Select(b => b.Locked).ToList()));
+            Assert.Equal(3, game.Do(() => buttons[1].Score));
+
+            ScreenSteps.Tap(game, buttons[3]);
+            game.Frames(2);
+            Assert.Same(select, Assert.Single(game.Screens));
+            ScreenSteps.Tap(game, buttons[2]);
+            Assert.IsType<LoadingScreen>(game.Screens.Last());
+            GameplayScreen play = ScreenSteps.Until<GameplayScreen>(game);
+            Assert.Equal(new[] { 1, 3 }, game.Do(() => new[] { play.packNum, play.levelNum }));
+
+            ScreenSteps.Show(game, new LevelSelectionScreen(1));
+            game.Back();
+            ScreenSteps.Until<LevelPackSelectionScreen>(game);
+        }
+    }
+}

@@ -1,0 +1,219 @@
+using System;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Diagnostics;
+using System.Reflection;
+using GameStateManagement;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using MatchRemoveGame2NameSpace;
+using MatchRemoveGame2NameSpace.Screens;
+using MatchRemoveGame2NameSpace.Screens.GamePlayScreen;
+using Xunit;
+
+namespace Collapsticks.Tests
+{
+    [Collection("Game")]
+    public class PackMechanicsTests
+    {
+        readonly GameFixture game;
+
+        public PackMechanicsTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AMatchHeadTouchingTheSulphurPileBurnsTheMatchOnce(bool replayFirst)
+        {
+            // A match falls on its side, its head end (the right one) over the pile; another lies on a floor.
+            GameplayScreen screen = Open(2, 3, NewLevel(1, 0, new[] { NewMatch(240, 100, 1.5708f), NewMatch(100, 485, 1.5708f) },
+                new[] { NewFloor(100, 500, 160) }, objects: new[] { new StaticObject { x = 300, y = 600, width = 90, type = 5 } }));
+            if (replayFirst)
+            {
+                game.Back();
+                for (int i = 0; i < 100 && game.Screens.Last().ScreenState != ScreenState.Active; i++)
+                    game.Frames(1);
+                game.Tap(340, 535);    // Replay
+            }
+            Match match = game.Do(() => screen.level.matches[0]);
+            int burned = game.Do(() => screen.levelHandler.getScoreList().matchesBurned);
+
+            for (int i = 0; i < 200 && !game.Do(() => match.IsBurned()); i++)
+                game.Frames(1);
+            Assert.True(game.Do(() => match.IsBurned()));
+            Assert.InRange(game.Do(() => match.GetPosition().Y), 500, 640);
+            game.Frames(90);    // the burning takes a second
+
+            Assert.Equal(burned + 1, game.Do(() => screen.levelHandler.getScoreList().matchesBurned));
+            Assert.Empty(game.Screens.OfType<LevelFailedScreen>());    // the other match is still there
+        }
+
+        [Fact]
+        public void TheExplosionTimerStartsTheShakingAndTheBulletsMove()
+        {
+            GameplayScreen screen = Open(3, 3, NewLevel(1, 500, new[] { NewMatch(240, 285, 1.5708f) }, new[] { NewFloor(240, 300, 300) },
+                movers: new[] { new MovingObject { type = 2, x = 240, y = 500, width = 84 } }));
+            MovingObject bullet = game.Do(() => screen.level.movingObjects[0]);
+            Vector2 start = game.Do(() => Position(bullet));
+
+            bool shaking = false;
+            for (int i = 0; i < 300 && !shaking; i++)
+            {
+                game.Frames(1);
+                shaking = game.Do(() => Field<bool>(screen, "shaking"));
+                if (!shaking)
+                    Assert.Equal(start, game.Do(() => Position(bullet)));
+            }
+            Assert.True(shaking);
+            game.Frames(10);
+            Assert.NotEqual(start, game.Do(() => Position(bullet)));
+        }
+
+        [Fact]
+        public void TheGaugeRunningFullFailsTheLevel()
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            Open(4, 3, NewLevel(1, 3000, new[] { NewMatch(240, 285, 1.5708f) }, new[] { NewFloor(240, 300, 300) }));
+            Assert.Empty(game.Screens.OfType<LevelFailedScreen>());
+
+            for (int i = 0; i < 300 && !game.Screens.OfType<LevelFailedScreen>().Any(); i++)
+                game.Frames(1);
+            Assert.InRange(watch.ElapsedMilliseconds, 3000, long.MaxValue);
+            game.Frames(5);
+            Assert.Single(game.Screens.OfType<LevelFailedScreen>());
+        }
+
+        [Fact]
+        public void TheBugPausesWhenItsSensorTouchesAMatch()
+        {
+            // A bug walks left towards a match standing on a floor; another match lies further down.
+            GameplayScreen screen = Open(5, 3, NewLevel(1, 0, new[] { NewMatch(150, 320, 0), NewMatch(380, 685, 1.5708f) },
+                new[] { NewFloor(150, 400, 200), NewFloor(380, 700, 160) },
+                movers: new[] { new MovingObject { type = 0, x = 300, y = 300, width = 80, velocity = 5, rotation = -1.5708f } }));
+            MovingObject bug = game.Do(() => screen.level.movingObjects[0]);
+            Vector2 before, stop = game.Do(() => Position(bug));
+            int frames = 0;
+            do
+            {
+                before = stop;
+                game.Frames(1);
+                stop = game.Do(() => Position(bug));
+            } while (stop != before && ++frames < 200);
+            Vector2 match = game.Do(() => screen.level.matches[0].GetPosition());
+            game.Frames(30);
+            Assert.Equal(stop, game.Do(() => Position(bug)));
+            Assert.InRange(stop.X - match.X, 5 + 36, 5 + 44 + 5);    // within its sensor's reach, not its body's
+            Assert.InRange(Vector2.Distance(match, game.Do(() => screen.level.matches[0].GetPosition())), 0, 1);    // not pushed
+
+            // Once the player takes the match away, the bug walks on.
+            DragToTheBox(match);
+            for (int i = 0; i < 200 && game.Do(() => Position(bug)) == stop; i++)
+                game.Frames(1);
+            Assert.NotEqual(stop, game.Do(() => Position(bug)));
+        }
+
+        [Fact]
+        public void ADroppedDiamondFailsTheLevel()
+        {
+            // A diamond lies on a match that bridges a gap between two floors; a second match lies on a shelf.
+            GameplayScreen screen = Open(6, 3, NewLevel(1, 0, new[] { NewMatch(240, 485, 1.5708f), NewMatch(120, 235, 1.5708f) },
+                new[] { NewFloor(140, 500, 100), NewFloor(340, 500, 100), NewFloor(120, 250, 200) },
+                diamonds: new[] { new Diamond { x = 240, y = 460 } }));
+            game.Frames(10);
+            Assert.Empty(game.Screens.OfType<LevelFailedScreen>());
+            int dropped = game.Do(() => screen.levelHandler.getScoreList().diamondsDropped);
+
+            DragToTheBox(new Vector2(240, 485));
+            for (int i = 0; i < 150 && !game.Screens.OfType<LevelFailedScreen>().Any(); i++)
+                game.Frames(1);
+
+            Assert.Single(game.Screens.OfType<LevelFailedScreen>());
+            Assert.Equal(dropped + 1, game.Do(() => screen.levelHandler.getScoreList().diamondsDropped));
+        }
+
+        [Fact]
+        public void ZDebug()
+        {
+            AMatchHeadTouchingTheSulphurPileBurnsTheMatchOnce(true);
+            GameplayScreen screen = null;
+            game.Do(() => LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, 1, 3, screen = new GameplayScreen(1, 3)));
+            for (int i = 0; i < 120 && !(game.Screens.Last() == screen && screen.ScreenState == ScreenState.Active); i++) game.Frames(1);
+            Console.Error.WriteLine("DBG " + string.Join(",", game.Screens.Select(x => x.GetType().Name + ":" + x.ScreenState)));
+            Console.Error.WriteLine("DBG " + game.Do(() => string.Join(" ", screen.level.matches.Select(m => m.GetPosition() + " " + m.IsRemoved()))));
+            DragToTheBox(new Vector2(130, 313));
+            Console.Error.WriteLine("DBG " + game.Do(() => string.Join(" ", screen.level.matches.Select(m => m.GetPosition() + " " + m.IsRemoved()))));
+            game.Frames(90);
+            game.Touch(TouchLocationState.Pressed, 420, 70);
+            game.Touch(TouchLocationState.Released, 420, 70);
+            for (int i = 0; i < 10; i++) { game.Frames(30);
+            Console.Error.WriteLine("DBG " + string.Join(",", game.Screens.Select(x => x.GetType().Name + ":" + x.ScreenState)));
+            Console.Error.WriteLine("DBG " + game.Do(() => string.Join(" ", screen.level.matches.Select(m => m.GetPosition() + " " + m.IsRemoved())))); }
+        }
+
+        // Presses a match and lets it go over the matchbox.
+        void DragToTheBox(Vector2 match)
+        {
+            game.Touch(TouchLocationState.Pressed, match.X, match.Y);
+            game.Touch(TouchLocationState.Moved, 420, 70);
+            game.Touch(TouchLocationState.Released, 420, 70);
+        }
+
+        static Match NewMatch(float x, float y, float rotation)
+        {
+            return new Match { x = x, y = y, rotation = rotation };
+        }
+
+        static Floor NewFloor(float x, float y, float width)
+        {
+            return new Floor { x = x, y = y, width = width };
+        }
+
+        static Level NewLevel(int bronze, int timer, Match[] matches, Floor[] floors, StaticObject[] objects = null,
+            MovingObject[] movers = null, Diamond[] diamonds = null)
+        {
+            return new Level
+            {
+                matches = matches.ToList(), floors = floors.ToList(),
+                objects = (objects ?? new StaticObject[0]).ToList(), movingObjects = (movers ?? new MovingObject[0]).ToList(),
+                diamonds = (diamonds ?? new Diamond[0]).ToList(),
+                name = "test", bronzeTarget = bronze, silverTarget = bronze + 1, goldTarget = bronze + 2, timer = timer
+            };
+        }
+
+        static Vector2 Position(MovingObject o)
+        {
+            return Global.ToPixel(Field<FarseerPhysics.Dynamics.Body>(o, "body").Position);
+        }
+
+        // Saves the level with the real saveLevel (which loadLevel prefers), opens it as the level
+        // selection does, and forgets the saved copy once the screen has read it.
+        GameplayScreen Open(int pack, int levelNum, Level level)
+        {
+            GameplayScreen screen = new GameplayScreen(pack, levelNum);
+            game.Do(() =>
+            {
+                ((ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler))).saveLevel(pack, levelNum, level);
+                LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, pack, levelNum, screen);
+            });
+            try
+            {
+                for (int i = 0; i < 300 && !game.Screens.Contains(screen); i++)
+                    game.Frames(1);
+                Assert.Contains(screen, game.Screens);
+            }
+            finally
+            {
+                IsolatedStorageFile.GetUserStoreForApplication().DeleteFile("pack_" + pack + "_level_" + levelNum + ".xml");
+            }
+            return screen;
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+    }
+}

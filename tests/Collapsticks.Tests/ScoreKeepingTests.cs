@@ -1,0 +1,105 @@
+using System.Linq;
+using MatchRemoveGame2NameSpace;
+using Xunit;
+
+namespace Collapsticks.Tests
+{
+    [Collection("Game")]
+    public class ScoreKeepingTests
+    {
+        readonly GameFixture game;
+
+        public ScoreKeepingTests(GameFixture game)
+        {
+            this.game = game;
+            GameFixture.ClearStorage();
+            game.Restart();
+        }
+
+        ILevelHandler Handler()
+        {
+            return (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
+        }
+
+        [Fact]
+        public void ScoresAndCountersSurviveARestart()
+        {
+            string player = game.Do(() =>
+            {
+                ILevelHandler handler = Handler();
+                handler.setScore(1, 1, 2);
+                handler.setScore(1, 2, 3);
+                handler.addPlayTime(1, 1);
+                handler.addPlayTime(1, 1);
+                handler.getScoreList().matchesDropped += 7;
+                handler.updateHighscores(1, 1, 0);
+                handler.setFBstatus(1);
+                return handler.getScoreList().playerid;
+            });
+
+            game.Restart();
+
+            game.Do(() =>
+            {
+                LevelScoreList list = Handler().getScoreList();
+                Assert.Equal(new[] { 2, 3, 0 }, Handler().packScores(1).Take(3));
+                Assert.Equal(2, list.scores[0].played);
+                Assert.Equal(2, list.totalPlayed);
+                Assert.Equal(2, list.unlockedLevels);
+                Assert.Equal(7, list.matchesDropped);
+                Assert.Equal(1, list.fb_like);
+                Assert.Equal(player, list.playerid);
+                Assert.Equal(120, list.scores.Count);
+            });
+        }
+
+        [Fact]
+        public void ClearScoresStartsOverAndStaysCleared()
+        {
+            game.Do(() =>
+            {
+                Handler().setScore(1, 1, 3);
+                Handler().setFBstatus(1);
+                Handler().setSoundsOn(false);
+                Handler().clearScores();
+            });
+
+            System.Action cleared = () => game.Do(() =>
+            {
+                LevelScoreList list = Handler().getScoreList();
+                Assert.All(list.scores, s => Assert.Equal(0, s.score));
+                Assert.Equal(120, list.scores.Count);
+                Assert.Equal(0, list.unlockedLevels);
+                Assert.Equal(0, list.fb_like);
+                Assert.True(list.soundsOn);
+            });
+            cleared();
+            game.Restart();
+            cleared();
+        }
+
+        // soundsOn false -> true writes a shorter file over a longer one: nothing of the old may stay.
+        [Fact]
+        public void TheSoundSwitchIsKeptAndAShorterRewriteKeepsTheScores()
+        {
+            game.Do(() =>
+            {
+                Handler().setScore(2, 5, 3);
+                Handler().setSoundsOn(false);
+            });
+            game.Restart();
+            Assert.False(game.Do(() => Handler().getScoreList().soundsOn));
+            Assert.False(game.Do(() => ((IAudioPolicy)game.Game.Services.GetService(typeof(IAudioPolicy))).GetSoundState()));
+
+            game.Do(() => Handler().setSoundsOn(true));
+            game.Restart();
+
+            game.Do(() =>
+            {
+                Assert.True(Handler().getScoreList().soundsOn);
+                Assert.True(((IAudioPolicy)game.Game.Services.GetService(typeof(IAudioPolicy))).GetSoundState());
+                Assert.Equal(3, Handler().packScores(2)[4]);
+            });
+        }
+    }
+}
