@@ -115,9 +115,6 @@ namespace Collapsticks.Tests
             // the phone sends the game away, then a new run of the program brings it back
             game.Do(() => typeof(Game).GetMethod("OnDeactivated", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(game.Game, new object[] { game.Game, EventArgs.Empty }));
-            // a new run of the program starts with a fresh phone service: only the tombstone tells
-            typeof(PhoneApplicationService).GetField("deactivated", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(PhoneApplicationService.Current, false);
             game.Restart();
             game.Frames(2);
 

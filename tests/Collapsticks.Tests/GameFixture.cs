@@ -48,16 +48,18 @@ namespace Collapsticks.Tests
 
         /// <summary>
         /// Ends the game and starts it anew, as a new run of the program would: the phone's
-        /// service forgets the old game's handlers.
+        /// service forgets the old game (its handlers, and that it was deactivated); only its tombstone stays.
         /// </summary>
         public void Restart()
         {
             Do(() =>
             {
                 Game.Dispose();
-                foreach (string name in new[] { "Launching", "Activated", "Deactivated" })
-                    typeof(PhoneApplicationService).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)
-                        .SetValue(PhoneApplicationService.Current, null);
+                foreach (string name in new[] { "Launching", "Activated", "Deactivated", "deactivated" })
+                {
+                    FieldInfo field = typeof(PhoneApplicationService).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                    field.SetValue(PhoneApplicationService.Current, field.FieldType == typeof(bool) ? (object)false : null);
+                }
                 Start();
             });
         }

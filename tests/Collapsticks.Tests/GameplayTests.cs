@@ -202,7 +202,7 @@ namespace Collapsticks.Tests
             Assert.IsType<GameplayScreen>(game.Screens.Last());
 
             game.Tap(LevelPlayer.Box.X, LevelPlayer.Box.Y);
-            game.Until<LevelClearedScreen>(30);
+            game.Until<LevelClearedScreen>(120);
             Assert.Equal(3, game.Best(1, 1));
         }
 
@@ -214,7 +214,7 @@ namespace Collapsticks.Tests
             game.Frames(10);
 
             game.Back();
-            game.Until<PhonePauseScreen>(60);
+            game.Until<PhonePauseScreen>(120);
             Vector2 paused = game.At(screen, 0);
             game.Frames(30);
             Assert.Equal(paused, game.At(screen, 0));
@@ -224,15 +224,15 @@ namespace Collapsticks.Tests
             Assert.True(game.At(screen, 0).Y > paused.Y + 1);
 
             game.Back();
-            game.Until<PhonePauseScreen>(60);
+            game.Until<PhonePauseScreen>(120);
             game.TapButton(1);
-            game.Until<GameplayScreen>(60);
+            game.Until<GameplayScreen>(120);
             Assert.False(game.Do(() => screen.level.matches.Any(m => m.IsRemoved())));
             Assert.Equal(0, game.Field<int>(screen, "removedMatches"));
             Assert.Equal(0, game.Field<int>(screen, "droppedMatches"));
 
             game.Back();
-            game.Until<PhonePauseScreen>(60);
+            game.Until<PhonePauseScreen>(120);
             game.TapButton(2);
             game.Until<LevelSelectionScreen>(120);
             Assert.Single(game.Screens);

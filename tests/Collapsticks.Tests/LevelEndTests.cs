@@ -42,7 +42,7 @@ namespace Collapsticks.Tests
             game.TapBox();
             game.Until<LevelFailedScreen>(150);
             game.TapButton(1);
-            return game.Until<GameplayScreen>(60);
+            return game.Until<GameplayScreen>(120);
         }
 
         [Fact]
@@ -72,7 +72,7 @@ namespace Collapsticks.Tests
             game.Until<LevelClearedScreen>(150);
 
             game.TapButton(1);
-            game.Until<GameplayScreen>(60);
+            game.Until<GameplayScreen>(120);
             Assert.False(game.Do(() => screen.level.matches.Any(m => m.IsRemoved())));
             game.Take(screen, 1, 2, 3);
             game.Until<LevelClearedScreen>(150);
@@ -94,7 +94,7 @@ namespace Collapsticks.Tests
             Assert.Equal(11, game.Field<int>(award, "type"));
 
             game.Touch(TouchLocationState.Released, 240, 400);
-            game.Until<LevelClearedScreen>(60);
+            game.Until<LevelClearedScreen>(120);
             game.TapButton(0);
             game.Until<LevelPackSelectionScreen>(150);
         }

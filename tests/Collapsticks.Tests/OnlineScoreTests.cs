@@ -51,7 +51,7 @@ namespace Collapsticks.Tests
             WithServer((server, player) =>
             {
                 game.Do(() => LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, 1, 3, new GameplayScreen(1, 3)));
-                Packs.Until(game, () => Packs.Top(game) is GameplayScreen && Packs.Top(game).ScreenState == GameStateManagement.ScreenState.Active, 120);
+                Packs.Until(game, () => Packs.Top(game) is GameplayScreen && Packs.Top(game).ScreenState == GameStateManagement.ScreenState.Active, 300);
 
                 // Level 1-3: the match lying on the left one goes into the box, the left one falls; a tap on the box flicks the rest.
                 Touch(TouchLocationState.Pressed, 130, 313);

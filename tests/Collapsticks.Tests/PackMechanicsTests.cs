@@ -134,25 +134,6 @@ namespace Collapsticks.Tests
             Assert.Equal(dropped + 1, game.Do(() => screen.levelHandler.getScoreList().diamondsDropped));
         }
 
-        [Fact]
-        public void ZDebug()
-        {
-            AMatchHeadTouchingTheSulphurPileBurnsTheMatchOnce(true);
-            GameplayScreen screen = null;
-            game.Do(() => LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, 1, 3, screen = new GameplayScreen(1, 3)));
-            for (int i = 0; i < 120 && !(game.Screens.Last() == screen && screen.ScreenState == ScreenState.Active); i++) game.Frames(1);
-            Console.Error.WriteLine("DBG " + string.Join(",", game.Screens.Select(x => x.GetType().Name + ":" + x.ScreenState)));
-            Console.Error.WriteLine("DBG " + game.Do(() => string.Join(" ", screen.level.matches.Select(m => m.GetPosition() + " " + m.IsRemoved()))));
-            DragToTheBox(new Vector2(130, 313));
-            Console.Error.WriteLine("DBG " + game.Do(() => string.Join(" ", screen.level.matches.Select(m => m.GetPosition() + " " + m.IsRemoved()))));
-            game.Frames(90);
-            game.Touch(TouchLocationState.Pressed, 420, 70);
-            game.Touch(TouchLocationState.Released, 420, 70);
-            for (int i = 0; i < 10; i++) { game.Frames(30);
-            Console.Error.WriteLine("DBG " + string.Join(",", game.Screens.Select(x => x.GetType().Name + ":" + x.ScreenState)));
-            Console.Error.WriteLine("DBG " + game.Do(() => string.Join(" ", screen.level.matches.Select(m => m.GetPosition() + " " + m.IsRemoved())))); }
-        }
-
         // Presses a match and lets it go over the matchbox.
         void DragToTheBox(Vector2 match)
         {

@@ -26,6 +26,7 @@ namespace Collapsticks.Tests
         {
             GameFixture.ClearStorage();
             game.Restart();
+            // Packs 1 and 2 cleared (the full version would open pack 3): the trial still sells it.
             game.Do(() => { Packs.Handler(game).setScore(1, 20, 1); Packs.Handler(game).setScore(2, 20, 1); });
             Packs.Open(game);
             TextWriter console = Console.Out;
@@ -126,7 +127,7 @@ namespace Collapsticks.Tests
             {
                 for (int i = 0; i < frames && !game.Do(condition); i += 5)
                     game.Frames(5);
-                Assert.True(game.Do(condition));
+                Assert.True(game.Do(condition), string.Join(",", game.Screens.Select(s => s.GetType().Name + ":" + s.ScreenState)));
             }
         }
     }
