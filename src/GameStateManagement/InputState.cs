@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -26,6 +27,14 @@ namespace GameStateManagement
         public TouchCollection TouchState;
 
         public readonly List<GestureSample> Gestures = new List<GestureSample>();
+
+        // MonoGame DesktopGL does not hand the mouse to the touch panel itself, though the panel
+        // takes mouse events (EnableMouseTouchPoint, EnableMouseGestures) through this method.
+        static readonly MethodInfo addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent",
+            BindingFlags.Static | BindingFlags.NonPublic, null,
+            new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
+
+        MouseState lastMouseState;
 
         /// <summary>
         /// Constructs a new input state.
@@ -62,11 +71,34 @@ namespace GameStateManagement
             }
 
             // Touches (the mouse on this machine) and the gestures read this frame.
+            HandMouseToTouchPanel();
             TouchState = TouchPanel.GetState();
 
             Gestures.Clear();
             while (TouchPanel.IsGestureAvailable)
                 Gestures.Add(TouchPanel.ReadGesture());
+        }
+
+        /// <summary>
+        /// Gives the touch panel the mouse's left button as a finger: pressed, moved and released.
+        /// </summary>
+        void HandMouseToTouchPanel()
+        {
+            MouseState mouse = Mouse.GetState();
+            bool down = mouse.LeftButton == ButtonState.Pressed;
+            bool wasDown = lastMouseState.LeftButton == ButtonState.Pressed;
+
+            TouchLocationState state = TouchLocationState.Invalid;
+            if (down && !wasDown)
+                state = TouchLocationState.Pressed;
+            else if (!down && wasDown)
+                state = TouchLocationState.Released;
+            else if (down && mouse.Position != lastMouseState.Position)
+                state = TouchLocationState.Moved;
+
+            if (state != TouchLocationState.Invalid)
+                addTouchEvent.Invoke(null, new object[] { 0, state, new Vector2(mouse.X, mouse.Y), true });
+            lastMouseState = mouse;
         }
 
         /// <summary>

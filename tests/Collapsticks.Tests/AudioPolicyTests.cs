@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using MatchRemoveGame2NameSpace;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
@@ -19,11 +18,6 @@ namespace Collapsticks.Tests
             this.game = game;
         }
 
-        IAudioPolicy Policy
-        {
-            get { return (IAudioPolicy)game.Game.Services.GetService(typeof(IAudioPolicy)); }
-        }
-
         // A fresh game with the sound on, its clock past the first frames.
         void Fresh()
         {
@@ -35,7 +29,7 @@ namespace Collapsticks.Tests
         // The policy's playing and waiting sounds (private lists: nothing else shows them).
         int Count(string list)
         {
-            return ((ICollection)typeof(AudioPolicy).GetField(list, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Policy)).Count;
+            return GameFixture.Field<ICollection>(game.AudioPolicy, list).Count;
         }
 
         // Game time (ms) from now until done holds, checked after every update of the game (at most 60 frames).
@@ -77,17 +71,17 @@ namespace Collapsticks.Tests
             game.Do(() =>
             {
                 int loaded = Count("loadedSoundList");
-                int id = Policy.LoadSound("Matches_led");
-                Assert.Equal(id, Policy.LoadSound("Matches_led"));
-                Assert.NotEqual(id, Policy.LoadSound("Matches_fail"));
+                int id = game.AudioPolicy.LoadSound("Matches_led");
+                Assert.Equal(id, game.AudioPolicy.LoadSound("Matches_led"));
+                Assert.NotEqual(id, game.AudioPolicy.LoadSound("Matches_fail"));
                 Assert.Equal(loaded + 2, Count("loadedSoundList"));
 
-                Policy.PlaySound(id, 1f, 0f, false, false);
-                Policy.PlaySound(id, 1f, 0f, false, false);
+                game.AudioPolicy.PlaySound(id, 1f, 0f, false, false);
+                game.AudioPolicy.PlaySound(id, 1f, 0f, false, false);
                 Assert.Equal(1, Count("activeSoundList"));
                 Assert.Equal(0, Count("queuedSoundList"));
 
-                Policy.PlaySound(id, 1f, 0f, true, false);
+                game.AudioPolicy.PlaySound(id, 1f, 0f, true, false);
                 Assert.Equal(1, Count("queuedSoundList"));
                 Assert.InRange(MillisecondsUntil(() => Count("queuedSoundList") == 0), 50, 110);
             });
@@ -103,14 +97,14 @@ namespace Collapsticks.Tests
                 string[] names = { "award_fanfare", "button_click_2", "collision", "collision_chip", "collision_cigarette",
                     "collision_cork", "collision_dice", "collision_eraser", "collision_fire", "collision_floor",
                     "collision_metal", "collision_slime", "collision_test_tube", "led_2nd", "fail" };
-                int[] ids = names.Select(n => Policy.LoadSound("Matches_" + n)).ToArray();
+                int[] ids = names.Select(n => game.AudioPolicy.LoadSound("Matches_" + n)).ToArray();
                 foreach (int id in ids.Take(14))
-                    Policy.PlaySound(id, 1f, 0f, false, false);
+                    game.AudioPolicy.PlaySound(id, 1f, 0f, false, false);
                 Assert.Equal(14, Count("activeSoundList"));
 
-                Policy.PlaySound(ids[14], 1f, 0f, false, false);
+                game.AudioPolicy.PlaySound(ids[14], 1f, 0f, false, false);
                 Assert.Equal(14, Count("activeSoundList"));
-                Policy.PlaySound(ids[14], 1f, 0f, true, false);
+                game.AudioPolicy.PlaySound(ids[14], 1f, 0f, true, false);
                 Assert.Equal(1, Count("queuedSoundList"));
 
                 Assert.InRange(MillisecondsUntil(() => Count("queuedSoundList") == 0), 100, 160);
@@ -123,18 +117,18 @@ namespace Collapsticks.Tests
             Fresh();
             game.Do(() =>
             {
-                ILevelHandler handler = (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
-                int id = Policy.LoadSound("Matches_led");
+                ILevelHandler handler = game.LevelHandler;
+                int id = game.AudioPolicy.LoadSound("Matches_led");
 
-                Policy.SetSoundState(false);
-                Policy.PlaySound(id, 1f, 0f, true, false);
-                Assert.False(Policy.GetSoundState());
+                game.AudioPolicy.SetSoundState(false);
+                game.AudioPolicy.PlaySound(id, 1f, 0f, true, false);
+                Assert.False(game.AudioPolicy.GetSoundState());
                 Assert.True(MediaPlayer.IsMuted);
                 Assert.False(handler.getScoreList().soundsOn);
                 Assert.Equal(0, Count("activeSoundList") + Count("queuedSoundList"));
 
-                Policy.SetSoundState(true);
-                Policy.PlaySound(id, 1f, 0f, true, false);
+                game.AudioPolicy.SetSoundState(true);
+                game.AudioPolicy.PlaySound(id, 1f, 0f, true, false);
                 Assert.False(MediaPlayer.IsMuted);
                 Assert.True(handler.getScoreList().soundsOn);
                 Assert.Equal(1, Count("activeSoundList"));
@@ -153,30 +147,30 @@ namespace Collapsticks.Tests
             Fresh();
             game.Do(() =>
             {
-                int id = Policy.LoadSong("Matches_menu");
-                Assert.Equal(id, Policy.LoadSong("Matches_menu"));
-                Policy.PlaySong(id, true, false);
+                int id = game.AudioPolicy.LoadSong("Matches_menu");
+                Assert.Equal(id, game.AudioPolicy.LoadSong("Matches_menu"));
+                game.AudioPolicy.PlaySong(id, true, false);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
                 Assert.Equal("Matches_menu", MediaPlayer.Queue.ActiveSong.Name);
                 Assert.True(MediaPlayer.IsRepeating);
                 Assert.False(MediaPlayer.IsMuted);
                 Assert.Equal(1f, MediaPlayer.Volume);
 
-                Policy.SetSongVolume(0f, -0.125f);
+                game.AudioPolicy.SetSongVolume(0f, -0.125f);
                 Assert.InRange(MillisecondsUntil(() => MediaPlayer.Volume == 0.875f), 1, 60);
                 Assert.True(MillisecondsUntil(() => MediaPlayer.IsMuted) < 1000);
                 Assert.Equal(0f, MediaPlayer.Volume);
-                Policy.SetSongVolume(1f, 0.125f);
+                game.AudioPolicy.SetSongVolume(1f, 0.125f);
                 Assert.True(MillisecondsUntil(() => MediaPlayer.Volume == 1f) < 1000);
                 Assert.False(MediaPlayer.IsMuted);
 
-                Policy.ResumeMediaPlayerSettings();
+                game.AudioPolicy.ResumeMediaPlayerSettings();
                 Assert.Equal(MediaState.Stopped, MediaPlayer.State);
                 Assert.Equal(0.3f, MediaPlayer.Volume);
                 Assert.True(MediaPlayer.IsMuted);
                 Assert.False(MediaPlayer.IsRepeating);
 
-                Policy.PlaySong(id, true, false);
+                game.AudioPolicy.PlaySong(id, true, false);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
                 MediaPlayer.IsMuted = false;
             });

@@ -1,7 +1,6 @@
 using System;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Serialization;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
@@ -16,11 +15,6 @@ namespace Collapsticks.Tests
     /// <summary>Small helpers of the award and credits tests.</summary>
     static class AwardPlay
     {
-        public static ILevelHandler Handler(GameFixture game)
-        {
-            return (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
-        }
-
         /// <summary>A level of one match bridging two floors under another match (the layout of level 1-1).</summary>
         public static Level Bridge(int gold)
         {
@@ -33,52 +27,12 @@ namespace Collapsticks.Tests
             };
         }
 
-        /// <summary>Opens a level as the level selection does; a given level is saved first with saveLevel
-        /// (which loadLevel prefers) and forgotten once the screen has read it.</summary>
+        /// <summary>Opens a level (see GameFixture.OpenLevel) and lets it run a moment.</summary>
         public static GameplayScreen Open(GameFixture game, int pack, int levelNum, Level custom = null)
         {
-            GameplayScreen screen = new GameplayScreen(pack, levelNum);
-            game.Do(() =>
-            {
-                if (custom != null)
-                    Handler(game).saveLevel(pack, levelNum, custom);
-                LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, pack, levelNum, screen);
-            });
-            try
-            {
-                for (int i = 0; i < 60 && !game.Screens.Contains(screen); i++)
-                    game.Frames(5);
-                Assert.Contains(screen, game.Screens);
-            }
-            finally
-            {
-                if (custom != null)
-                    IsolatedStorageFile.GetUserStoreForApplication().DeleteFile("pack_" + pack + "_level_" + levelNum + ".xml");
-            }
+            GameplayScreen screen = game.OpenLevel(pack, levelNum, custom);
             game.Frames(10);
             return screen;
-        }
-
-        /// <summary>Presses the first match and lets it go over the matchbox.</summary>
-        public static void TakeFirst(GameFixture game, GameplayScreen screen)
-        {
-            Vector2 at = game.Do(() => screen.level.matches[0].GetPosition());
-            game.Touch(TouchLocationState.Pressed, at.X, at.Y);
-            game.Frames(1);
-            game.Touch(TouchLocationState.Moved, 420, 70);
-            game.Touch(TouchLocationState.Released, 420, 70);
-        }
-
-        public static T Wait<T>(GameFixture game, int frames) where T : GameScreen
-        {
-            for (int i = 0; i < frames && !game.Screens.OfType<T>().Any(); i += 5)
-                game.Frames(5);
-            return Assert.Single(game.Screens.OfType<T>());
-        }
-
-        public static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         }
     }
 
@@ -92,9 +46,11 @@ namespace Collapsticks.Tests
             this.game = game;
         }
 
-        ILevelHandler Handler()
+        // Runs frames until a certificate is on the stack (under a later popup too) and returns the only one.
+        AwardPopupScreen UntilCertificate(int frames)
         {
-            return AwardPlay.Handler(game);
+            game.Until(() => game.ScreenManager.GetScreens().OfType<AwardPopupScreen>().Any(), frames);
+            return Assert.Single(game.Screens.OfType<AwardPopupScreen>());
         }
 
         // Sets the counters as the game does (on its score list, then saved) and opens the awards screen as the menu does.
@@ -103,13 +59,12 @@ namespace Collapsticks.Tests
             AwardScreen awards = new AwardScreen();
             game.Do(() =>
             {
-                Handler().clearScores();
-                counters(Handler().getScoreList());
-                Handler().updateHighscores(0, 0, 0);
+                game.LevelHandler.clearScores();
+                counters(game.LevelHandler.getScoreList());
+                game.LevelHandler.updateHighscores(0, 0, 0);
                 LoadingScreen.Load(game.ScreenManager, false, null, 0, 0, awards);
             });
-            for (int i = 0; i < 40 && (game.Screens.Last() != awards || awards.ScreenState != ScreenState.Active); i++)
-                game.Frames(5);
+            game.Until(() => game.TopScreen == awards && awards.ScreenState == ScreenState.Active, 200);
             return awards;
         }
 
@@ -131,14 +86,14 @@ namespace Collapsticks.Tests
                         input.Gestures.Add(new GestureSample(GestureType.Tap, TimeSpan.Zero, at, Vector2.Zero, Vector2.Zero, Vector2.Zero));
                 });
 
-                int[] shown = game.Screens.OfType<AwardPopupScreen>().Select(p => AwardPlay.Field<int>(p, "medalID")).ToArray();
+                int[] shown = game.Screens.OfType<AwardPopupScreen>().Select(p => GameFixture.Field<int>(p, "medalID")).ToArray();
                 Assert.Equal(new[] { 1, 4, 5, 8, 9 }, shown);
-                Assert.All(game.Screens.OfType<AwardPopupScreen>(), p => Assert.Equal(0, AwardPlay.Field<int>(p, "type")));
+                Assert.All(game.Screens.OfType<AwardPopupScreen>(), p => Assert.Equal(0, GameFixture.Field<int>(p, "type")));
                 game.Frames(5);
             }
             finally
             {
-                game.Do(() => Handler().clearScores());
+                game.Do(() => game.LevelHandler.clearScores());
             }
         }
 
@@ -165,21 +120,21 @@ namespace Collapsticks.Tests
         {
             try
             {
-                game.Do(() => { Handler().clearScores(); Handler().getScoreList().matchesDropped = 499; });
+                game.Do(() => { game.LevelHandler.clearScores(); game.LevelHandler.getScoreList().matchesDropped = 499; });
                 GameplayScreen screen = AwardPlay.Open(game, 1, 1);
 
-                AwardPlay.TakeFirst(game, screen);
-                AwardPopupScreen popup = AwardPlay.Wait<AwardPopupScreen>(game, 150);
+                game.Take(screen, 0);
+                AwardPopupScreen popup = UntilCertificate(150);
 
-                Assert.Equal(1, AwardPlay.Field<int>(popup, "medalID"));
-                Assert.Equal(1, AwardPlay.Field<int>(popup, "type"));
+                Assert.Equal(1, GameFixture.Field<int>(popup, "medalID"));
+                Assert.Equal(1, GameFixture.Field<int>(popup, "type"));
                 // The certificate saves the counters it was earned by.
                 using (var file = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("highscores.xml", System.IO.FileMode.Open))
                     Assert.True(((LevelScoreList)new XmlSerializer(typeof(LevelScoreList)).Deserialize(file)).matchesDropped >= 500);
             }
             finally
             {
-                game.Do(() => Handler().clearScores());
+                game.Do(() => game.LevelHandler.clearScores());
             }
         }
 
@@ -198,8 +153,8 @@ namespace Collapsticks.Tests
             {
                 game.Do(() =>
                 {
-                    Handler().clearScores();
-                    LevelScoreList s = Handler().getScoreList();
+                    game.LevelHandler.clearScores();
+                    LevelScoreList s = game.LevelHandler.getScoreList();
                     s.totalPlayed = milestone == "played" ? 99 : milestone == "played2000" ? 1999 : 10;
                     s.scores[0].played = milestone == "level" ? 99 : 0;
                     s.matchesBurned = 99;
@@ -222,24 +177,24 @@ namespace Collapsticks.Tests
                     level.floors.Add(new Floor { x = 240, y = 250, width = 200 });
                     level.diamonds.Add(new Diamond { x = 240, y = 490 });
                     screen = AwardPlay.Open(game, 6, 3, level);
-                    AwardPlay.TakeFirst(game, screen);
+                    game.Take(screen, 0);
                 }
                 else
                 {
                     screen = AwardPlay.Open(game, 1, 1);
                     if (milestone == "dropped10000")
-                        AwardPlay.TakeFirst(game, screen);
+                        game.Take(screen, 0);
                 }
 
-                AwardPopupScreen popup = AwardPlay.Wait<AwardPopupScreen>(game, 200);
-                Assert.Equal(medal, AwardPlay.Field<int>(popup, "medalID"));
-                Assert.Equal(type, AwardPlay.Field<int>(popup, "type"));
-                Assert.Equal(milestone == "level", game.Do(() => Handler().getScoreList().persistencyAward));
+                AwardPopupScreen popup = UntilCertificate(200);
+                Assert.Equal(medal, GameFixture.Field<int>(popup, "medalID"));
+                Assert.Equal(type, GameFixture.Field<int>(popup, "type"));
+                Assert.Equal(milestone == "level", game.Do(() => game.LevelHandler.getScoreList().persistencyAward));
                 game.Frames(5);
             }
             finally
             {
-                game.Do(() => Handler().clearScores());
+                game.Do(() => game.LevelHandler.clearScores());
             }
         }
     }

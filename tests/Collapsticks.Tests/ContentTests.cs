@@ -36,7 +36,7 @@ namespace Collapsticks.Tests
         [Fact]
         public void EveryOtherScreenComesUpAndTheLevelHandlerListsSixPacksOfTwenty()
         {
-            ILevelHandler levels = game.Do(() => (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler)));
+            ILevelHandler levels = game.Do(() => game.LevelHandler);
             Assert.Equal(6, game.Do(() => levels.packData().Count));
             Assert.All(Enumerable.Range(1, 6), pack => Assert.Equal(20, game.Do(() => levels.levelNames(pack).Count)));
 

@@ -21,7 +21,7 @@ namespace Collapsticks.Tests
         {
             game.Do(() =>
             {
-                ILevelHandler handler = AwardPlay.Handler(game);
+                ILevelHandler handler = game.LevelHandler;
                 handler.clearScores();
                 foreach (int pack in packs)
                     for (int level = 1; level <= 20; level++)
@@ -34,9 +34,8 @@ namespace Collapsticks.Tests
         GameplayScreen Play(int pack, int gold)
         {
             GameplayScreen screen = AwardPlay.Open(game, pack, 20, AwardPlay.Bridge(gold));
-            AwardPlay.TakeFirst(game, screen);
-            for (int i = 0; i < 40 && !game.Screens.Any(s => s is CreditsScreen || s is LevelClearedScreen); i++)
-                game.Frames(5);
+            game.Take(screen, 0);
+            game.Until(() => game.ScreenManager.GetScreens().Any(s => s is CreditsScreen || s is LevelClearedScreen), 200);
             return screen;
         }
 
@@ -51,14 +50,14 @@ namespace Collapsticks.Tests
             Assert.Empty(game.Screens.OfType<LevelClearedScreen>());
             game.Frames(60);
             CreditsScreen credits = Assert.IsType<CreditsScreen>(game.Screens.Last());
-            Assert.NotEmpty(AwardPlay.Field<System.Collections.IList>(credits, "creditsObjectList"));
+            Assert.NotEmpty(GameFixture.Field<System.Collections.IList>(credits, "creditsObjectList"));
 
             game.Tap(240, 400);
             game.Frames(5);
             Assert.Empty(game.Screens.OfType<CreditsScreen>());
             Assert.IsType<LevelClearedScreen>(game.Screens.Last());
-            Assert.Equal(1, game.Do(() => AwardPlay.Handler(game).packScores(1)[19]));
-            game.Do(() => AwardPlay.Handler(game).clearScores());
+            Assert.Equal(1, game.Do(() => game.LevelHandler.packScores(1)[19]));
+            game.Do(() => game.LevelHandler.clearScores());
         }
 
         // Trial: a level still open elsewhere, or a replay of the cleared last level for fewer than three LEDs,
@@ -85,7 +84,7 @@ namespace Collapsticks.Tests
             finally
             {
                 Guide.SimulateTrialMode = true;
-                game.Do(() => AwardPlay.Handler(game).clearScores());
+                game.Do(() => game.LevelHandler.clearScores());
             }
         }
     }

@@ -28,14 +28,6 @@ namespace Collapsticks.Tests
             game.Frames(3);
         }
 
-        /// <summary>Runs frames until the stack is a single screen of type T.</summary>
-        public static T Until<T>(GameFixture game, int frames = 150) where T : GameScreen
-        {
-            for (int i = 0; i < frames && !(game.Screens.Length == 1 && game.Screens[0] is T); i++)
-                game.Frames(1);
-            return Assert.IsType<T>(Assert.Single(game.Screens));
-        }
-
         /// <summary>The Escape key held for one frame, read by the ScreenManager as the phone's Back.</summary>
         public static void PressBack(GameFixture game)
         {
@@ -45,11 +37,11 @@ namespace Collapsticks.Tests
             game.Do(() => keys.Remove(Keys.Escape));
         }
 
-        /// <summary>The buttons of a menu screen (the list its HandleInput taps).</summary>
-        public static IList<MatchRemoveGame2NameSpace.Button> Buttons(GameFixture game, GameScreen screen)
+        /// <summary>The buttons of a menu screen (the list its HandleInput taps; on the game's thread).</summary>
+        public static IList<MatchRemoveGame2NameSpace.Button> Buttons(GameScreen screen)
         {
-            return game.Do(() => (IList<MatchRemoveGame2NameSpace.Button>)typeof(PhoneMenuScreen)
-                .GetProperty("MenuButtons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen));
+            return (IList<MatchRemoveGame2NameSpace.Button>)typeof(PhoneMenuScreen)
+                .GetProperty("MenuButtons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
         }
 
         /// <summary>Taps the middle of the button's tap area where it is now.</summary>
@@ -82,7 +74,7 @@ namespace Collapsticks.Tests
             Assert.Equal(2, game.Screens.Length);
             Assert.Equal(ScreenState.Active, game.Do(() => pause.ScreenState));
             Assert.NotEqual(ScreenState.Hidden, game.Do(() => play.ScreenState));   // drawn, and not darkened as under a full screen
-            Assert.Equal(0f, game.Do(() => typeof(GameplayScreen).GetField("pauseAlpha", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(play)));
+            Assert.Equal(0f, game.Do(() => GameFixture.Field<float>(play, "pauseAlpha")));
             Assert.False(game.Do(() => play.IsActive));
 
             ScreenSteps.PressBack(game);          // the popup has it: its OnCancel resumes
@@ -100,7 +92,7 @@ namespace Collapsticks.Tests
             game.Do(() => LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.Two, 2, 5, new LevelSelectionScreen(2)));
             Assert.Equal(3, game.Screens.Length);
 
-            LevelSelectionScreen next = ScreenSteps.Until<LevelSelectionScreen>(game);
+            LevelSelectionScreen next = game.UntilOnlyScreen<LevelSelectionScreen>(150);
             Assert.Equal(PlayerIndex.Two, game.Do(() => next.ControllingPlayer));
         }
 
@@ -110,7 +102,7 @@ namespace Collapsticks.Tests
             GameFixture.ClearStorage();
             game.Restart();
             game.Do(() => LoadingScreen.Load(game.ScreenManager, false, null, 3, 0, new LevelSelectionScreen(3)));
-            ScreenSteps.Until<LevelSelectionScreen>(game);
+            game.UntilOnlyScreen<LevelSelectionScreen>(150);
 
             // the phone sends the game away, then a new run of the program brings it back
             game.Do(() => typeof(Game).GetMethod("OnDeactivated", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -119,7 +111,7 @@ namespace Collapsticks.Tests
             game.Frames(2);
 
             LevelSelectionScreen back = Assert.IsType<LevelSelectionScreen>(Assert.Single(game.Screens));
-            Assert.Equal(3, game.Do(() => typeof(LevelSelectionScreen).GetField("levelPack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(back)));
+            Assert.Equal(3, game.Do(() => GameFixture.Field<int>(back, "levelPack")));
         }
     }
 }

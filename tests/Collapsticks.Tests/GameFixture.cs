@@ -11,6 +11,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using MatchRemoveGame2NameSpace;
+using MatchRemoveGame2NameSpace.Screens.GamePlayScreen;
 using Xunit;
 
 namespace Collapsticks.Tests
@@ -69,6 +70,24 @@ namespace Collapsticks.Tests
             get { return Game.Components.OfType<ScreenManager>().Single(); }
         }
 
+        /// <summary>The topmost screen (on the game's thread).</summary>
+        public GameScreen TopScreen
+        {
+            get { return ScreenManager.GetScreens().Last(); }
+        }
+
+        /// <summary>The game's level handler service (on the game's thread).</summary>
+        public ILevelHandler LevelHandler
+        {
+            get { return (ILevelHandler)Game.Services.GetService(typeof(ILevelHandler)); }
+        }
+
+        /// <summary>The game's audio policy service (on the game's thread).</summary>
+        internal IAudioPolicy AudioPolicy
+        {
+            get { return (IAudioPolicy)Game.Services.GetService(typeof(IAudioPolicy)); }
+        }
+
         /// <summary>The screens on the stack, bottom first.</summary>
         public GameScreen[] Screens
         {
@@ -116,6 +135,71 @@ namespace Collapsticks.Tests
                 for (int i = 0; i < count; i++)
                     Game.RunOneFrame();
             });
+        }
+
+        /// <summary>
+        /// Runs frames until the condition (checked on the game's thread before the first frame and after every
+        /// framesPerCheck frames) holds, at most the given number; fails with the screen stack if it does not hold then.
+        /// </summary>
+        public void Until(Func<bool> condition, int frames, int framesPerCheck = 5)
+        {
+            for (int i = 0; i < frames && !Do(condition); i += framesPerCheck)
+                Frames(framesPerCheck);
+            if (!Do(condition))
+                Assert.Fail("not so within " + frames + " frames; the screens: " + Do(() => string.Join(", ",
+                    ScreenManager.GetScreens().Select(s => s.GetType().Name + " " + s.ScreenState))));
+        }
+
+        /// <summary>Runs frames until a T is on top and has finished transitioning on (a popup's buttons are in place then).</summary>
+        public T Until<T>(int frames) where T : GameScreen
+        {
+            Until(() => TopScreen is T && TopScreen.ScreenState == ScreenState.Active, frames);
+            return (T)Do(() => TopScreen);
+        }
+
+        /// <summary>Runs frames until a level is on top and takes the player's input, which it does already while it transitions on.</summary>
+        internal GameplayScreen UntilLevelTakesInput(int frames)
+        {
+            Until(() => TopScreen is GameplayScreen && (TopScreen.ScreenState == ScreenState.Active || TopScreen.ScreenState == ScreenState.TransitionOn), frames);
+            return (GameplayScreen)Do(() => TopScreen);
+        }
+
+        /// <summary>Runs frames (checking each) until the stack holds a single screen, of type T, in any state.</summary>
+        public T UntilOnlyScreen<T>(int frames) where T : GameScreen
+        {
+            Until(() => ScreenManager.GetScreens().Length == 1 && TopScreen is T, frames, 1);
+            return Assert.IsType<T>(Assert.Single(Screens));
+        }
+
+        /// <summary>
+        /// Opens a level as the level selection does and returns it once it is on the stack; a given level is saved
+        /// first with saveLevel (which loadLevel prefers) and forgotten once the screen has read it.
+        /// </summary>
+        internal GameplayScreen OpenLevel(int pack, int levelNum, Level saved = null)
+        {
+            GameplayScreen screen = new GameplayScreen(pack, levelNum);
+            Do(() =>
+            {
+                if (saved != null)
+                    LevelHandler.saveLevel(pack, levelNum, saved);
+                LoadingScreen.Load(ScreenManager, true, PlayerIndex.One, pack, levelNum, screen);
+            });
+            try
+            {
+                Until(() => ScreenManager.GetScreens().Contains(screen), 300, 1);
+            }
+            finally
+            {
+                if (saved != null)
+                    IsolatedStorageFile.GetUserStoreForApplication().DeleteFile("pack_" + pack + "_level_" + levelNum + ".xml");
+            }
+            return screen;
+        }
+
+        /// <summary>A private field of the owner, read by reflection where nothing else shows a result.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         /// <summary>

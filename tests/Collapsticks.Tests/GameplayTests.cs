@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using MatchRemoveGame2NameSpace;
@@ -20,35 +18,12 @@ namespace Collapsticks.Tests
         {
             game.Do(() =>
             {
-                ((ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler))).clearScores();
+                game.LevelHandler.clearScores();
                 LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, pack, level, new GameplayScreen(pack, level));
             });
-            GameplayScreen screen = game.Until<GameplayScreen>(120);
+            GameplayScreen screen = game.UntilLevelTakesInput(120);
             game.Frames(20);
             return screen;
-        }
-
-        /// <summary>
-        /// Runs frames until a screen of type T is on top and takes input: a popup once it has slid
-        /// in (its buttons move there), a level already while it fades in.
-        /// </summary>
-        public static T Until<T>(this GameFixture game, int frames) where T : GameScreen
-        {
-            for (int i = 0; i < frames; i += 5)
-            {
-                GameScreen top = game.Screens.Last();
-                if (top is T && (top.ScreenState == ScreenState.Active || top is GameplayScreen && top.ScreenState == ScreenState.TransitionOn))
-                    return (T)top;
-                game.Frames(5);
-            }
-            throw new Exception(typeof(T).Name + " not on top: " + string.Join(",", game.Screens.Select(s => s.GetType().Name)));
-        }
-
-        /// <summary>Runs frames until the condition holds (on the game's thread), at most the given number.</summary>
-        public static void Wait(this GameFixture game, Func<bool> done, int frames)
-        {
-            for (int i = 0; i < frames && !game.Do(done); i += 5)
-                game.Frames(5);
         }
 
         public static Vector2 At(this GameFixture game, GameplayScreen screen, int match)
@@ -78,20 +53,15 @@ namespace Collapsticks.Tests
             game.Touch(TouchLocationState.Released, Box.X, Box.Y);
         }
 
-        public static T Field<T>(this GameFixture game, object o, string name)
-        {
-            return game.Do(() => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o));
-        }
-
         public static LevelScoreList Scores(this GameFixture game)
         {
-            return game.Do(() => ((ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler))).getScoreList());
+            return game.Do(() => game.LevelHandler.getScoreList());
         }
 
         /// <summary>The best score the level handler keeps for a level (the LEDs on its button).</summary>
         public static int Best(this GameFixture game, int pack, int level)
         {
-            return game.Do(() => ((ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler))).packScores(pack)[level - 1]);
+            return game.Do(() => game.LevelHandler.packScores(pack)[level - 1]);
         }
 
         // Buttons of the popups, once they have slid in: first, second, third.
@@ -119,10 +89,10 @@ namespace Collapsticks.Tests
 
             game.Take(screen, 1);
             Assert.True(game.Do(() => screen.level.matches[1].IsRemoved()));
-            Assert.Equal(1, game.Field<int>(screen, "removedMatches"));
-            game.Wait(() => screen.level.matches[0].IsRemoved(), 150);
-            Assert.Equal(1, game.Field<int>(screen, "droppedMatches"));
-            Assert.Equal(0, game.Field<int>(screen, "matchesToDrop"));
+            Assert.Equal(1, game.Do(() => GameFixture.Field<int>(screen, "removedMatches")));
+            game.Until(() => screen.level.matches[0].IsRemoved(), 150);
+            Assert.Equal(1, game.Do(() => GameFixture.Field<int>(screen, "droppedMatches")));
+            Assert.Equal(0, game.Do(() => GameFixture.Field<int>(screen, "matchesToDrop")));
 
             Vector2 at = game.At(screen, 2);
             game.Touch(TouchLocationState.Pressed, at.X, at.Y);
@@ -135,8 +105,8 @@ namespace Collapsticks.Tests
             Assert.True(game.Do(() => screen.level.matches[2].IsRemoved()));
 
             game.Until<LevelClearedScreen>(150);
-            Assert.Equal(2, game.Field<int>(screen, "removedMatches"));
-            Assert.Equal(3, game.Field<int>(screen, "droppedMatches"));
+            Assert.Equal(2, game.Do(() => GameFixture.Field<int>(screen, "removedMatches")));
+            Assert.Equal(3, game.Do(() => GameFixture.Field<int>(screen, "droppedMatches")));
             Assert.Equal(3, game.Best(1, 4));
         }
 
@@ -164,7 +134,7 @@ namespace Collapsticks.Tests
             Assert.True(game.Do(() => screen.level.matches.All(m => m.IsRemoved())));
 
             game.Until<LevelFailedScreen>(150);
-            Assert.Equal(4, game.Field<int>(screen, "removedMatches"));
+            Assert.Equal(4, game.Do(() => GameFixture.Field<int>(screen, "removedMatches")));
             Assert.Equal(0, game.Best(1, 3));
         }
 
@@ -186,7 +156,7 @@ namespace Collapsticks.Tests
             game.Frames(60);
 
             Assert.False(game.Do(() => screen.level.matches.Any(m => m.IsRemoved())));
-            Assert.Equal(0, game.Field<int>(screen, "removedMatches"));
+            Assert.Equal(0, game.Do(() => GameFixture.Field<int>(screen, "removedMatches")));
         }
 
         // Levels 1-1 and 1-2 teach the player: when all is gone the result waits for a tap on the box.
@@ -196,9 +166,9 @@ namespace Collapsticks.Tests
             GameplayScreen screen = game.Play(1, 1);
 
             game.Take(screen, 0);
-            game.Wait(() => screen.level.matches.All(m => m.IsRemoved()), 150);
+            game.Until(() => screen.level.matches.All(m => m.IsRemoved()), 150);
             game.Frames(20);
-            Assert.Equal(4, game.Field<int>(screen, "droppedMatches"));
+            Assert.Equal(4, game.Do(() => GameFixture.Field<int>(screen, "droppedMatches")));
             Assert.IsType<GameplayScreen>(game.Screens.Last());
 
             game.Tap(LevelPlayer.Box.X, LevelPlayer.Box.Y);
@@ -226,10 +196,10 @@ namespace Collapsticks.Tests
             game.Back();
             game.Until<PhonePauseScreen>(120);
             game.TapButton(1);
-            game.Until<GameplayScreen>(120);
+            game.UntilLevelTakesInput(120);
             Assert.False(game.Do(() => screen.level.matches.Any(m => m.IsRemoved())));
-            Assert.Equal(0, game.Field<int>(screen, "removedMatches"));
-            Assert.Equal(0, game.Field<int>(screen, "droppedMatches"));
+            Assert.Equal(0, game.Do(() => GameFixture.Field<int>(screen, "removedMatches")));
+            Assert.Equal(0, game.Do(() => GameFixture.Field<int>(screen, "droppedMatches")));
 
             game.Back();
             game.Until<PhonePauseScreen>(120);

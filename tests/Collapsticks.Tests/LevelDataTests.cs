@@ -24,7 +24,7 @@ namespace Collapsticks.Tests
             game.Restart();
             game.Do(() =>
             {
-                ILevelHandler handler = (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
+                ILevelHandler handler = game.LevelHandler;
                 Level level = handler.loadLevel(1, 1);
                 Assert.Equal("1-1", level.name);
                 Assert.Equal(5, level.matches.Count);
@@ -39,20 +39,15 @@ namespace Collapsticks.Tests
                 LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, 1, 1, new GameplayScreen(1, 1));
             });
 
-            GameplayScreen screen = null;
             try
             {
-                for (int i = 0; i < 30 && screen == null; i++)
-                {
-                    game.Frames(5);
-                    screen = game.Screens.OfType<GameplayScreen>().FirstOrDefault();
-                }
+                game.Until(() => game.ScreenManager.GetScreens().OfType<GameplayScreen>().Any(), 150);
             }
             finally
             {
                 GameFixture.ClearStorage(); // the edited level must not reach other tests
             }
-            Assert.NotNull(screen);
+            GameplayScreen screen = game.Screens.OfType<GameplayScreen>().First();
             game.Do(() =>
             {
                 Assert.Equal("edited", screen.level.name);

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework.Input.Touch;
 using MatchRemoveGame2NameSpace;
 using MatchRemoveGame2NameSpace.Screens;
-using MatchRemoveGame2NameSpace.Screens.GamePlayScreen;
 using Xunit;
 
 namespace Collapsticks.Tests
@@ -24,8 +22,7 @@ namespace Collapsticks.Tests
 
         int[] Glows(GameplayScreen screen)
         {
-            FieldInfo glow = typeof(Match).GetField("hintGlow", BindingFlags.Instance | BindingFlags.NonPublic);
-            return game.Do(() => screen.level.matches.Select(m => (int)glow.GetValue(m)).ToArray());
+            return game.Do(() => screen.level.matches.Select(m => GameFixture.Field<int>(m, "hintGlow")).ToArray());
         }
 
         /// <summary>The matches drawn glowing: their glow changes from one frame to the next.</summary>
@@ -42,7 +39,7 @@ namespace Collapsticks.Tests
             game.TapBox();
             game.Until<LevelFailedScreen>(150);
             game.TapButton(1);
-            return game.Until<GameplayScreen>(120);
+            return game.UntilLevelTakesInput(120);
         }
 
         [Fact]
@@ -61,7 +58,7 @@ namespace Collapsticks.Tests
             game.Frames(30);
             Assert.IsType<LevelSelectionScreen>(game.Screens.Last());
             game.Tap(290, 220);
-            Assert.Equal(4, game.Until<GameplayScreen>(150).levelNum);
+            Assert.Equal(4, game.UntilLevelTakesInput(150).levelNum);
         }
 
         [Fact]
@@ -72,7 +69,7 @@ namespace Collapsticks.Tests
             game.Until<LevelClearedScreen>(150);
 
             game.TapButton(1);
-            game.Until<GameplayScreen>(120);
+            game.UntilLevelTakesInput(120);
             Assert.False(game.Do(() => screen.level.matches.Any(m => m.IsRemoved())));
             game.Take(screen, 1, 2, 3);
             game.Until<LevelClearedScreen>(150);
@@ -80,7 +77,7 @@ namespace Collapsticks.Tests
             Assert.Equal(3, game.Best(1, 3));
             Assert.Equal(1, game.Scores().unlockedLevels);
             game.TapButton(0);
-            Assert.Equal(4, game.Until<GameplayScreen>(150).levelNum);
+            Assert.Equal(4, game.UntilLevelTakesInput(150).levelNum);
         }
 
         [Fact]
@@ -91,7 +88,7 @@ namespace Collapsticks.Tests
             game.Take(screen, 0, 4, 7);
             game.Until<LevelClearedScreen>(150);
             AwardPopupScreen award = game.Until<AwardPopupScreen>(240);
-            Assert.Equal(11, game.Field<int>(award, "type"));
+            Assert.Equal(11, game.Do(() => GameFixture.Field<int>(award, "type")));
 
             game.Touch(TouchLocationState.Released, 240, 400);
             game.Until<LevelClearedScreen>(120);

@@ -17,11 +17,6 @@ namespace Collapsticks.Tests
             this.game = game;
         }
 
-        ILevelHandler Levels()
-        {
-            return (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
-        }
-
         [Fact]
         public void MainMenuSwitchesTheSoundOpensPacksAndAwardsAndBackExits()
         {
@@ -29,21 +24,21 @@ namespace Collapsticks.Tests
             game.Restart();
             PhoneMainMenuScreen menu = new PhoneMainMenuScreen();
             ScreenSteps.Show(game, menu);
-            IList<Button> buttons = ScreenSteps.Buttons(game, menu);   // play, awards, sounds
+            IList<Button> buttons = game.Do(() => ScreenSteps.Buttons(menu));   // play, awards, sounds
 
             ScreenSteps.Tap(game, buttons[2]);
-            Assert.False(game.Do(() => ((IAudioPolicy)game.Game.Services.GetService(typeof(IAudioPolicy))).GetSoundState()));
+            Assert.False(game.Do(() => game.AudioPolicy.GetSoundState()));
             Assert.False(game.Do(() => new LevelHandler().getScoreList().soundsOn));   // as highscores.xml has it
             ScreenSteps.Tap(game, buttons[2]);
             Assert.True(game.Do(() => new LevelHandler().getScoreList().soundsOn));
 
             ScreenSteps.Tap(game, buttons[0]);
-            ScreenSteps.Until<LevelPackSelectionScreen>(game);
+            game.UntilOnlyScreen<LevelPackSelectionScreen>(150);
 
             menu = new PhoneMainMenuScreen();
             ScreenSteps.Show(game, menu);
-            ScreenSteps.Tap(game, ScreenSteps.Buttons(game, menu)[1]);
-            ScreenSteps.Until<AwardScreen>(game);
+            ScreenSteps.Tap(game, game.Do(() => ScreenSteps.Buttons(menu))[1]);
+            game.UntilOnlyScreen<AwardScreen>(150);
 
             ScreenSteps.Show(game, new PhoneMainMenuScreen());
             bool exiting = false;
@@ -59,13 +54,13 @@ namespace Collapsticks.Tests
         {
             game.Do(() =>
             {
-                Levels().clearScores();
-                Levels().setScore(1, 1, 1);
-                Levels().setScore(1, 2, 3);
+                game.LevelHandler.clearScores();
+                game.LevelHandler.setScore(1, 1, 1);
+                game.LevelHandler.setScore(1, 2, 3);
             });
             LevelSelectionScreen select = new LevelSelectionScreen(1);
             ScreenSteps.Show(game, select);
-            List<LevelButton> buttons = ScreenSteps.Buttons(game, select).Cast<LevelButton>().ToList();
+            List<LevelButton> buttons = game.Do(() => ScreenSteps.Buttons(select)).Cast<LevelButton>().ToList();
             Assert.Equal(20, buttons.Count);
             Assert.Equal(Enumerable.Range(1, 20).Select(level => level > 3), game.Do(() => buttons.Select(b => b.Locked).ToList()));
             Assert.Equal(3, game.Do(() => buttons[1].Score));
@@ -75,12 +70,12 @@ namespace Collapsticks.Tests
             Assert.Same(select, Assert.Single(game.Screens));
             ScreenSteps.Tap(game, buttons[2]);
             Assert.IsType<LoadingScreen>(game.Screens.Last());
-            GameplayScreen play = ScreenSteps.Until<GameplayScreen>(game);
+            GameplayScreen play = game.UntilOnlyScreen<GameplayScreen>(150);
             Assert.Equal(new[] { 1, 3 }, game.Do(() => new[] { play.packNum, play.levelNum }));
 
             ScreenSteps.Show(game, new LevelSelectionScreen(1));
             game.Back();
-            ScreenSteps.Until<LevelPackSelectionScreen>(game);
+            game.UntilOnlyScreen<LevelPackSelectionScreen>(150);
         }
     }
 }

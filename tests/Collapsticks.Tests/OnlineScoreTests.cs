@@ -29,7 +29,7 @@ namespace Collapsticks.Tests
             {
                 GameFixture.ClearStorage();
                 game.Restart();
-                test(server, game.Do(() => Packs.Handler(game).getScoreList().playerid));
+                test(server, game.Do(() => game.LevelHandler.getScoreList().playerid));
             }
             finally
             {
@@ -51,20 +51,20 @@ namespace Collapsticks.Tests
             WithServer((server, player) =>
             {
                 game.Do(() => LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, 1, 3, new GameplayScreen(1, 3)));
-                Packs.Until(game, () => Packs.Top(game) is GameplayScreen && Packs.Top(game).ScreenState == GameStateManagement.ScreenState.Active, 300);
+                game.Until<GameplayScreen>(300);
 
                 // Level 1-3: the match lying on the left one goes into the box, the left one falls; a tap on the box flicks the rest.
                 Touch(TouchLocationState.Pressed, 130, 313);
                 Touch(TouchLocationState.Moved, 420, 70);
                 Touch(TouchLocationState.Released, 420, 70);
-                Packs.Until(game, () => ((GameplayScreen)Packs.Top(game)).level.matches[0].GetPosition().Y > 880, 300);
+                game.Until(() => ((GameplayScreen)game.TopScreen).level.matches[0].GetPosition().Y > 880, 300);
                 Touch(TouchLocationState.Pressed, 420, 70);
                 Touch(TouchLocationState.Released, 420, 70);
-                Packs.Until(game, () => Packs.Top(game) is LevelClearedScreen, 300);
-                Packs.Until(game, () => server.Scores.Any(s => s.Username == player), 120);
+                game.Until(() => game.TopScreen is LevelClearedScreen, 300);
+                game.Until(() => server.Scores.Any(s => s.Username == player), 120);
 
                 Score score = server.Scores.Single(s => s.Username == player);
-                Assert.Equal(new object[] { 1, "3", game.Do(() => Packs.Handler(game).packScores(1)[2]) },
+                Assert.Equal(new object[] { 1, "3", game.Do(() => game.LevelHandler.packScores(1)[2]) },
                     new object[] { score.Difficulty, score.Platform, score.Value });
                 Assert.True(score.Value > 0);
             });
@@ -76,17 +76,17 @@ namespace Collapsticks.Tests
             WithServer((server, player) =>
             {
                 // A tap on the box earlier whose like never came: the check answers no.
-                game.Do(() => Packs.Handler(game).setFBstatus(1));
+                game.Do(() => game.LevelHandler.setFBstatus(1));
                 Packs.Open(game);
-                Packs.Until(game, () => Packs.Handler(game).getScoreList().fb_like != 1, 120);
-                Assert.Equal(0, game.Do(() => Packs.Handler(game).getScoreList().fb_like));
+                game.Until(() => game.LevelHandler.getScoreList().fb_like != 1, 120);
+                Assert.Equal(0, game.Do(() => game.LevelHandler.getScoreList().fb_like));
                 Assert.True(game.Do(() => Packs.Box(game, 6).Locked));
 
                 // The tap opens the studio's page in the browser, where the player likes it.
                 Packs.TapBox(game, 6);
                 Assert.True(server.HasLiked(player));
-                Packs.Until(game, () => Packs.Handler(game).getScoreList().fb_like != 1, 120);
-                Assert.Equal(2, game.Do(() => Packs.Handler(game).getScoreList().fb_like));
+                game.Until(() => game.LevelHandler.getScoreList().fb_like != 1, 120);
+                Assert.Equal(2, game.Do(() => game.LevelHandler.getScoreList().fb_like));
                 Assert.False(game.Do(() => Packs.Box(game, 6).Locked));
 
                 Packs.TapBox(game, 6);

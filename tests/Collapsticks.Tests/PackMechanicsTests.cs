@@ -1,8 +1,6 @@
 using System;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Diagnostics;
-using System.Reflection;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -29,21 +27,18 @@ namespace Collapsticks.Tests
         public void AMatchHeadTouchingTheSulphurPileBurnsTheMatchOnce(bool replayFirst)
         {
             // A match falls on its side, its head end (the right one) over the pile; another lies on a floor.
-            GameplayScreen screen = Open(2, 3, NewLevel(1, 0, new[] { NewMatch(240, 100, 1.5708f), NewMatch(100, 485, 1.5708f) },
+            GameplayScreen screen = game.OpenLevel(2, 3, NewLevel(1, 0, new[] { NewMatch(240, 100, 1.5708f), NewMatch(100, 485, 1.5708f) },
                 new[] { NewFloor(100, 500, 160) }, objects: new[] { new StaticObject { x = 300, y = 600, width = 90, type = 5 } }));
             if (replayFirst)
             {
                 game.Back();
-                for (int i = 0; i < 100 && game.Screens.Last().ScreenState != ScreenState.Active; i++)
-                    game.Frames(1);
+                game.Until(() => game.TopScreen.ScreenState == ScreenState.Active, 100, 1);
                 game.Tap(340, 535);    // Replay
             }
             Match match = game.Do(() => screen.level.matches[0]);
             int burned = game.Do(() => screen.levelHandler.getScoreList().matchesBurned);
 
-            for (int i = 0; i < 200 && !game.Do(() => match.IsBurned()); i++)
-                game.Frames(1);
-            Assert.True(game.Do(() => match.IsBurned()));
+            game.Until(() => match.IsBurned(), 200, 1);
             Assert.InRange(game.Do(() => match.GetPosition().Y), 500, 640);
             game.Frames(90);    // the burning takes a second
 
@@ -54,7 +49,7 @@ namespace Collapsticks.Tests
         [Fact]
         public void TheExplosionTimerStartsTheShakingAndTheBulletsMove()
         {
-            GameplayScreen screen = Open(3, 3, NewLevel(1, 500, new[] { NewMatch(240, 285, 1.5708f) }, new[] { NewFloor(240, 300, 300) },
+            GameplayScreen screen = game.OpenLevel(3, 3, NewLevel(1, 500, new[] { NewMatch(240, 285, 1.5708f) }, new[] { NewFloor(240, 300, 300) },
                 movers: new[] { new MovingObject { type = 2, x = 240, y = 500, width = 84 } }));
             MovingObject bullet = game.Do(() => screen.level.movingObjects[0]);
             Vector2 start = game.Do(() => Position(bullet));
@@ -63,7 +58,7 @@ namespace Collapsticks.Tests
             for (int i = 0; i < 300 && !shaking; i++)
             {
                 game.Frames(1);
-                shaking = game.Do(() => Field<bool>(screen, "shaking"));
+                shaking = game.Do(() => GameFixture.Field<bool>(screen, "shaking"));
                 if (!shaking)
                     Assert.Equal(start, game.Do(() => Position(bullet)));
             }
@@ -76,11 +71,10 @@ namespace Collapsticks.Tests
         public void TheGaugeRunningFullFailsTheLevel()
         {
             Stopwatch watch = Stopwatch.StartNew();
-            Open(4, 3, NewLevel(1, 3000, new[] { NewMatch(240, 285, 1.5708f) }, new[] { NewFloor(240, 300, 300) }));
+            game.OpenLevel(4, 3, NewLevel(1, 3000, new[] { NewMatch(240, 285, 1.5708f) }, new[] { NewFloor(240, 300, 300) }));
             Assert.Empty(game.Screens.OfType<LevelFailedScreen>());
 
-            for (int i = 0; i < 300 && !game.Screens.OfType<LevelFailedScreen>().Any(); i++)
-                game.Frames(1);
+            game.Until(() => game.ScreenManager.GetScreens().OfType<LevelFailedScreen>().Any(), 300, 1);
             Assert.InRange(watch.ElapsedMilliseconds, 3000, long.MaxValue);
             game.Frames(5);
             Assert.Single(game.Screens.OfType<LevelFailedScreen>());
@@ -90,7 +84,7 @@ namespace Collapsticks.Tests
         public void TheBugPausesWhenItsSensorTouchesAMatch()
         {
             // A bug walks left towards a match standing on a floor; another match lies further down.
-            GameplayScreen screen = Open(5, 3, NewLevel(1, 0, new[] { NewMatch(150, 320, 0), NewMatch(380, 685, 1.5708f) },
+            GameplayScreen screen = game.OpenLevel(5, 3, NewLevel(1, 0, new[] { NewMatch(150, 320, 0), NewMatch(380, 685, 1.5708f) },
                 new[] { NewFloor(150, 400, 200), NewFloor(380, 700, 160) },
                 movers: new[] { new MovingObject { type = 0, x = 300, y = 300, width = 80, velocity = 5, rotation = -1.5708f } }));
             MovingObject bug = game.Do(() => screen.level.movingObjects[0]);
@@ -110,16 +104,14 @@ namespace Collapsticks.Tests
 
             // Once the player takes the match away, the bug walks on.
             DragToTheBox(match);
-            for (int i = 0; i < 200 && game.Do(() => Position(bug)) == stop; i++)
-                game.Frames(1);
-            Assert.NotEqual(stop, game.Do(() => Position(bug)));
+            game.Until(() => Position(bug) != stop, 200, 1);
         }
 
         [Fact]
         public void ADroppedDiamondFailsTheLevel()
         {
             // A diamond lies on a match that bridges a gap between two floors; a second match lies on a shelf.
-            GameplayScreen screen = Open(6, 3, NewLevel(1, 0, new[] { NewMatch(240, 485, 1.5708f), NewMatch(120, 235, 1.5708f) },
+            GameplayScreen screen = game.OpenLevel(6, 3, NewLevel(1, 0, new[] { NewMatch(240, 485, 1.5708f), NewMatch(120, 235, 1.5708f) },
                 new[] { NewFloor(140, 500, 100), NewFloor(340, 500, 100), NewFloor(120, 250, 200) },
                 diamonds: new[] { new Diamond { x = 240, y = 460 } }));
             game.Frames(10);
@@ -127,8 +119,7 @@ namespace Collapsticks.Tests
             int dropped = game.Do(() => screen.levelHandler.getScoreList().diamondsDropped);
 
             DragToTheBox(new Vector2(240, 485));
-            for (int i = 0; i < 150 && !game.Screens.OfType<LevelFailedScreen>().Any(); i++)
-                game.Frames(1);
+            game.Until(() => game.ScreenManager.GetScreens().OfType<LevelFailedScreen>().Any(), 150, 1);
 
             Assert.Single(game.Screens.OfType<LevelFailedScreen>());
             Assert.Equal(dropped + 1, game.Do(() => screen.levelHandler.getScoreList().diamondsDropped));
@@ -166,35 +157,7 @@ namespace Collapsticks.Tests
 
         static Vector2 Position(MovingObject o)
         {
-            return Global.ToPixel(Field<FarseerPhysics.Dynamics.Body>(o, "body").Position);
-        }
-
-        // Saves the level with the real saveLevel (which loadLevel prefers), opens it as the level
-        // selection does, and forgets the saved copy once the screen has read it.
-        GameplayScreen Open(int pack, int levelNum, Level level)
-        {
-            GameplayScreen screen = new GameplayScreen(pack, levelNum);
-            game.Do(() =>
-            {
-                ((ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler))).saveLevel(pack, levelNum, level);
-                LoadingScreen.Load(game.ScreenManager, true, PlayerIndex.One, pack, levelNum, screen);
-            });
-            try
-            {
-                for (int i = 0; i < 300 && !game.Screens.Contains(screen); i++)
-                    game.Frames(1);
-                Assert.Contains(screen, game.Screens);
-            }
-            finally
-            {
-                IsolatedStorageFile.GetUserStoreForApplication().DeleteFile("pack_" + pack + "_level_" + levelNum + ".xml");
-            }
-            return screen;
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+            return Global.ToPixel(GameFixture.Field<FarseerPhysics.Dynamics.Body>(o, "body").Position);
         }
     }
 }

@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using GameStateManagement;
 using Microsoft.Xna.Framework.GamerServices;
 using MatchRemoveGame2NameSpace;
 using MatchRemoveGame2NameSpace.Screens;
@@ -27,7 +24,7 @@ namespace Collapsticks.Tests
             GameFixture.ClearStorage();
             game.Restart();
             // Packs 1 and 2 cleared (the full version would open pack 3): the trial still sells it.
-            game.Do(() => { Packs.Handler(game).setScore(1, 20, 1); Packs.Handler(game).setScore(2, 20, 1); });
+            game.Do(() => { game.LevelHandler.setScore(1, 20, 1); game.LevelHandler.setScore(2, 20, 1); });
             Packs.Open(game);
             TextWriter console = Console.Out;
             StringWriter printed = new StringWriter();
@@ -64,15 +61,15 @@ namespace Collapsticks.Tests
                 Assert.IsType<PurchaseScreen>(game.Screens.Last());
 
                 // The player clears the pack's last level; the purchase screen's Back returns to the packs.
-                game.Do(() => Packs.Handler(game).setScore(1, 20, 2));
+                game.Do(() => game.LevelHandler.setScore(1, 20, 2));
                 game.Back();
-                Packs.Until(game, () => Packs.Top(game) is LevelPackSelectionScreen && Packs.Top(game).ScreenState == ScreenState.Active, 120);
+                game.Until<LevelPackSelectionScreen>(120);
 
                 Packs.TapBox(game, 6);
                 game.Frames(30);
                 Assert.IsType<LevelPackSelectionScreen>(Assert.Single(game.Screens));
                 Assert.True(game.Do(() => Packs.Box(game, 6).Locked));
-                Assert.Equal(1, game.Do(() => Packs.Handler(game).getScoreList().fb_like));
+                Assert.Equal(1, game.Do(() => game.LevelHandler.getScoreList().fb_like));
 
                 Packs.TapBox(game, 2);
                 Assert.Equal(2, Packs.OpenedLevelSelection(game));
@@ -86,48 +83,28 @@ namespace Collapsticks.Tests
         /// <summary>The level pack selection screen as the player reaches it (Play on the main menu).</summary>
         internal static class Packs
         {
-            public static ILevelHandler Handler(GameFixture game)
-            {
-                return (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
-            }
-
-            public static GameScreen Top(GameFixture game)
-            {
-                return game.ScreenManager.GetScreens().Last();
-            }
-
             public static void Open(GameFixture game)
             {
                 game.Do(() => LoadingScreen.Load(game.ScreenManager, false, null, 0, 0, new LevelPackSelectionScreen()));
-                Until(game, () => Top(game) is LevelPackSelectionScreen && Top(game).ScreenState == ScreenState.Active, 120);
+                game.Until<LevelPackSelectionScreen>(120);
             }
 
             /// <summary>The matchbox of the pack (1-6) on the topmost screen (on the game's thread).</summary>
             public static LevelPackButton Box(GameFixture game, int pack)
             {
-                PropertyInfo buttons = typeof(PhoneMenuScreen).GetProperty("MenuButtons", BindingFlags.Instance | BindingFlags.NonPublic);
-                return (LevelPackButton)((IList<Button>)buttons.GetValue(Top(game)))[pack - 1];
+                return (LevelPackButton)ScreenSteps.Buttons(game.TopScreen)[pack - 1];
             }
 
             public static void TapBox(GameFixture game, int pack)
             {
-                Microsoft.Xna.Framework.Point center = game.Do(() => Box(game, pack).TapArea.Center);
-                game.Tap(center.X, center.Y);
+                ScreenSteps.Tap(game, game.Do(() => Box(game, pack)));
             }
 
             /// <summary>Waits for the level selection screen and returns the pack it shows.</summary>
             public static int OpenedLevelSelection(GameFixture game)
             {
-                Until(game, () => Top(game) is LevelSelectionScreen, 120);
-                return game.Do(() => (int)typeof(LevelSelectionScreen).GetField("levelPack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Top(game)));
-            }
-
-            /// <summary>Runs frames until the condition (checked on the game's thread) holds, at most the given number.</summary>
-            public static void Until(GameFixture game, Func<bool> condition, int frames)
-            {
-                for (int i = 0; i < frames && !game.Do(condition); i += 5)
-                    game.Frames(5);
-                Assert.True(game.Do(condition), string.Join(",", game.Screens.Select(s => s.GetType().Name + ":" + s.ScreenState)));
+                game.Until(() => game.TopScreen is LevelSelectionScreen, 120);
+                return game.Do(() => GameFixture.Field<int>(game.TopScreen, "levelPack"));
             }
         }
     }

@@ -16,17 +16,12 @@ namespace Collapsticks.Tests
             game.Restart();
         }
 
-        ILevelHandler Handler()
-        {
-            return (ILevelHandler)game.Game.Services.GetService(typeof(ILevelHandler));
-        }
-
         [Fact]
         public void ScoresAndCountersSurviveARestart()
         {
             string player = game.Do(() =>
             {
-                ILevelHandler handler = Handler();
+                ILevelHandler handler = game.LevelHandler;
                 handler.setScore(1, 1, 2);
                 handler.setScore(1, 2, 3);
                 handler.addPlayTime(1, 1);
@@ -41,8 +36,8 @@ namespace Collapsticks.Tests
 
             game.Do(() =>
             {
-                LevelScoreList list = Handler().getScoreList();
-                Assert.Equal(new[] { 2, 3, 0 }, Handler().packScores(1).Take(3));
+                LevelScoreList list = game.LevelHandler.getScoreList();
+                Assert.Equal(new[] { 2, 3, 0 }, game.LevelHandler.packScores(1).Take(3));
                 Assert.Equal(2, list.scores[0].played);
                 Assert.Equal(2, list.totalPlayed);
                 Assert.Equal(2, list.unlockedLevels);
@@ -58,15 +53,15 @@ namespace Collapsticks.Tests
         {
             game.Do(() =>
             {
-                Handler().setScore(1, 1, 3);
-                Handler().setFBstatus(1);
-                Handler().setSoundsOn(false);
-                Handler().clearScores();
+                game.LevelHandler.setScore(1, 1, 3);
+                game.LevelHandler.setFBstatus(1);
+                game.LevelHandler.setSoundsOn(false);
+                game.LevelHandler.clearScores();
             });
 
             System.Action cleared = () => game.Do(() =>
             {
-                LevelScoreList list = Handler().getScoreList();
+                LevelScoreList list = game.LevelHandler.getScoreList();
                 Assert.All(list.scores, s => Assert.Equal(0, s.score));
                 Assert.Equal(120, list.scores.Count);
                 Assert.Equal(0, list.unlockedLevels);
@@ -84,21 +79,21 @@ namespace Collapsticks.Tests
         {
             game.Do(() =>
             {
-                Handler().setScore(2, 5, 3);
-                Handler().setSoundsOn(false);
+                game.LevelHandler.setScore(2, 5, 3);
+                game.LevelHandler.setSoundsOn(false);
             });
             game.Restart();
-            Assert.False(game.Do(() => Handler().getScoreList().soundsOn));
-            Assert.False(game.Do(() => ((IAudioPolicy)game.Game.Services.GetService(typeof(IAudioPolicy))).GetSoundState()));
+            Assert.False(game.Do(() => game.LevelHandler.getScoreList().soundsOn));
+            Assert.False(game.Do(() => game.AudioPolicy.GetSoundState()));
 
-            game.Do(() => Handler().setSoundsOn(true));
+            game.Do(() => game.LevelHandler.setSoundsOn(true));
             game.Restart();
 
             game.Do(() =>
             {
-                Assert.True(Handler().getScoreList().soundsOn);
-                Assert.True(((IAudioPolicy)game.Game.Services.GetService(typeof(IAudioPolicy))).GetSoundState());
-                Assert.Equal(3, Handler().packScores(2)[4]);
+                Assert.True(game.LevelHandler.getScoreList().soundsOn);
+                Assert.True(game.AudioPolicy.GetSoundState());
+                Assert.Equal(3, game.LevelHandler.packScores(2)[4]);
             });
         }
     }
