@@ -29,16 +29,7 @@ namespace MatchRemoveGame2NameSpace
             try
             {
                 target = new Uri(uri);
-                string server = Environment.GetEnvironmentVariable(ServerVariable);
-                if (!string.IsNullOrEmpty(server))
-                {
-                    Uri serverUri = new Uri(server);
-                    UriBuilder builder = new UriBuilder(target);
-                    builder.Scheme = serverUri.Scheme;
-                    builder.Host = serverUri.Host;
-                    builder.Port = serverUri.Port;
-                    target = builder.Uri;
-                }
+                target = OnServer(target) ?? target;
             }
             catch (UriFormatException)
             {
@@ -46,6 +37,24 @@ namespace MatchRemoveGame2NameSpace
             }
 
             _ = Send(target, postData ?? "");
+        }
+
+        /// <summary>
+        /// The URI with the scheme, host and port of the COLLAPSTICKS_SCORE_SERVER setting, or null
+        /// when the setting is not there.
+        /// </summary>
+        public static Uri OnServer(Uri uri)
+        {
+            string server = Environment.GetEnvironmentVariable(ServerVariable);
+            if (string.IsNullOrEmpty(server))
+                return null;
+
+            Uri serverUri = new Uri(server);
+            UriBuilder builder = new UriBuilder(uri);
+            builder.Scheme = serverUri.Scheme;
+            builder.Host = serverUri.Host;
+            builder.Port = serverUri.Port;
+            return builder.Uri;
         }
 
         private async Task Send(Uri target, string postData)

@@ -13,15 +13,13 @@ namespace Microsoft.Phone.Tasks
         public void Show()
         {
             Console.WriteLine("WebBrowserTask: " + Uri);
-            string server = Environment.GetEnvironmentVariable("COLLAPSTICKS_SCORE_SERVER");
-            if (string.IsNullOrEmpty(server))
+            Uri page = MatchRemoveGame2NameSpace.ScoreRequests.OnServer(Uri);
+            if (page == null)
                 return;
-            Uri serverUri = new Uri(server);
-            UriBuilder page = new UriBuilder(Uri) { Scheme = serverUri.Scheme, Host = serverUri.Host, Port = serverUri.Port };
             try
             {
                 using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) })
-                    client.GetAsync(page.Uri).Wait();
+                    client.GetAsync(page).Wait();
             }
             catch (Exception)
             {
