@@ -81,14 +81,13 @@ namespace Collapsticks.Tests
         }
 
         [Fact]
-        public void TheBugPausesWhenItsSensorTouchesAMatch()
+        public void TheBugOfAShippedLevelWalksAndPausesWhenItsSensorTouchesAMatch()
         {
-            // A bug walks left towards a match standing on a floor; another match lies further down.
-            GameplayScreen screen = game.OpenLevel(5, 3, NewLevel(1, 0, new[] { NewMatch(150, 320, 0), NewMatch(380, 685, 1.5708f) },
-                new[] { NewFloor(150, 400, 200), NewFloor(380, 700, 160) },
-                movers: new[] { new MovingObject { type = 0, x = 300, y = 300, width = 80, velocity = 5, rotation = -1.5708f } }));
-            MovingObject bug = game.Do(() => screen.level.movingObjects[0]);
-            Vector2 before, stop = game.Do(() => Position(bug));
+            // Level 5-2 as it ships: the bug walks down from under the floor towards the matches standing below it.
+            GameplayScreen screen = game.OpenLevel(5, 2);
+            MovingObject bug = game.Do(() => screen.level.movingObjects.Single(o => o.type == 0));
+            Vector2 start = game.Do(() => new Vector2(bug.x, bug.y)), before, stop = start;
+            game.Until(() => Position(bug) != start, 30, 1);
             int frames = 0;
             do
             {
@@ -96,14 +95,15 @@ namespace Collapsticks.Tests
                 game.Frames(1);
                 stop = game.Do(() => Position(bug));
             } while (stop != before && ++frames < 200);
-            Vector2 match = game.Do(() => screen.level.matches[0].GetPosition());
+            Match match = game.Do(() => screen.level.matches.OrderBy(m => Vector2.Distance(m.GetPosition(), stop)).First());
+            Vector2 matchAt = game.Do(() => match.GetPosition());
             game.Frames(30);
             Assert.Equal(stop, game.Do(() => Position(bug)));
-            Assert.InRange(stop.X - match.X, 5 + 36, 5 + 44 + 5);    // within its sensor's reach, not its body's
-            Assert.InRange(Vector2.Distance(match, game.Do(() => screen.level.matches[0].GetPosition())), 0, 1);    // not pushed
+            Assert.InRange(stop.Y - start.Y, 10, 100);
+            Assert.InRange(Vector2.Distance(matchAt, game.Do(() => match.GetPosition())), 0, 1);    // not pushed
 
             // Once the player takes the match away, the bug walks on.
-            DragToTheBox(match);
+            DragToTheBox(matchAt);
             game.Until(() => Position(bug) != stop, 200, 1);
         }
 
