@@ -46,6 +46,10 @@ namespace MatchRemoveGame2NameSpace
 
           catch
           {
+              // An unreadable score file is kept aside, not overwritten
+              if (isoFile.FileExists(fileName))
+                  isoFile.CopyFile(fileName, "highscores_unreadable.xml", true);
+
               List<GamePlayScreen.PackInfo> pdata = packData();
               List<LevelScore> highscores = new List<LevelScore>();
 

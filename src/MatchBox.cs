@@ -210,6 +210,7 @@ namespace MatchRemoveGame2NameSpace
                     {
                         ongoingTransition = TransitionType.None;
                         transitionPosition = 0.0f;
+                        boxOpenOffset.Y = 0.0f;
                     }
                     break;
 
@@ -219,6 +220,7 @@ namespace MatchRemoveGame2NameSpace
                     {
                         ongoingTransition = TransitionType.None;
                         transitionPosition = 1.0f;
+                        boxOpenOffset.Y = 40.0f;
                     }
                     break;
             }
@@ -238,7 +240,7 @@ namespace MatchRemoveGame2NameSpace
             // Draw shadow behind box and interior
             Rectangle shortShadowBounds = matchBoxShadowTexture.Bounds;
             shortShadowBounds.Y += matchBoxShadowTexture.Bounds.Y + (int)boxOpenOffset.Y + 94;  // Lower rectangle top
-            shortShadowBounds.Height = matchBoxShadowTexture.Height + (int)boxOpenOffset.Y - 94;  // Compensate for lower top
+            shortShadowBounds.Height = matchBoxShadowTexture.Height - (int)boxOpenOffset.Y - 94;  // Compensate for lower top
             spriteBatch.Draw(matchBoxShadowTexture, insideBoxPosition + new Vector2(-2.0f, 3.0f), shortShadowBounds, Color.White, areaBody.Rotation, Global.GetTextureCentroid(matchBoxShadowTexture) - new Vector2(0.0f, 54.0f), 1.0f, SpriteEffects.None, 0.38f);
 
             // Draw box interior
@@ -246,7 +248,7 @@ namespace MatchRemoveGame2NameSpace
 
             // Draw shadow on interior
             Rectangle smallShadowBounds = matchBoxInsideShadowSmallTexture.Bounds;
-            smallShadowBounds.Height = 37 - (int)boxOpenOffset.Y;
+            smallShadowBounds.Height = Math.Max(0, 37 - (int)boxOpenOffset.Y);
             spriteBatch.Draw(matchBoxInsideShadowSmallTexture, insideBoxPosition, smallShadowBounds, Color.White, areaBody.Rotation, Global.GetTextureCentroid(matchBoxInsideShadowSmallTexture) + new Vector2(0.0f, 12.0f), 1.0f, SpriteEffects.None, 0.351f);
 
             // Draw matches in box

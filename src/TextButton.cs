@@ -28,7 +28,7 @@ namespace MatchRemoveGame2NameSpace
             Rectangle rect = new Rectangle((int)Position.X, (int)Position.Y, (int)Size.X,
                                           (int)Size.Y);
 
-            spriteBatch.Draw(blank, rect, FillColor * Alpha);
+            spriteBatch.Draw(blank, new Rectangle(rect.Left, rect.Top + verticalOffset, rect.Width, rect.Height), FillColor * Alpha);
 
             // Draw the 4 different borders
             spriteBatch.Draw(blank, new Rectangle(rect.Left, rect.Top + verticalOffset,
@@ -42,7 +42,7 @@ namespace MatchRemoveGame2NameSpace
                                 rect.Width, BorderThickness), BorderColor * Alpha);
 
             // Draw text
-            Vector2 size = font.MeasureString(Text);
+            Vector2 size = font.MeasureString(Text.ToUpper());
             Vector2 pos = new Vector2(rect.Center.X, rect.Center.Y) - size / 2;
 
             pos.X = (int)pos.X;

@@ -254,6 +254,7 @@ namespace MatchRemoveGame2NameSpace
                                 awardString = "";
                                 achievementString1 = "";
                                 achievementString2 = "";
+                                achievementString3 = "";
                             }
                             break;
                         }
@@ -344,7 +345,8 @@ namespace MatchRemoveGame2NameSpace
             batch.DrawString(textFont, achievementString3, new Vector2(240, yPos + plusPosition), new Color(214, 133, 85) * TransitionAlpha,
                 0, achievementString3Centroid, textScale, SpriteEffects.None, 0);
 
-            batch.Draw(medalTexture, new Vector2(240 - medalTexture.Width / 2, 520 - medalTexture.Height / 2 + plusPosition),
+            if (medalTexture != null)
+                batch.Draw(medalTexture, new Vector2(240 - medalTexture.Width / 2, 520 - medalTexture.Height / 2 + plusPosition),
                 Color.White * TransitionAlpha);
 
             batch.End();

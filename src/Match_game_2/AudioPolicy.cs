@@ -233,7 +233,7 @@ namespace MatchRemoveGame2NameSpace
                     }
                 }
 
-                if (MediaPlayer.Volume < songVolume && songState)
+                if (!this.mpActive && MediaPlayer.Volume < songVolume && songState)
                 {
                     //Fade in slowly
                     if (songFadeStep > 0)
@@ -255,7 +255,7 @@ namespace MatchRemoveGame2NameSpace
                         MediaPlayer.IsMuted = false;
                     }
                 }
-                else if (MediaPlayer.Volume > songVolume)
+                else if (!this.mpActive && MediaPlayer.Volume > songVolume)
                 {
                     //Fade out slowly
                     if (songFadeStep < 0)
@@ -628,8 +628,8 @@ namespace MatchRemoveGame2NameSpace
                 //Check minimum delay between same sound ID
                 if (ownSoundStartTimeLimit < currentMilliseconds - minMillisecondsBetweenSounds)
                 {
-                    //Max finish time (true time + slot length)
-                    int timeSlotLimit = currentMilliseconds + millisecondsInTimeSlot;
+                    //Earliest start time in the slot (true time - slot length)
+                    int timeSlotLimit = currentMilliseconds - millisecondsInTimeSlot;
                     int countSoundsInSlot = 0;
 
                     //Flag sounds in time slot
@@ -637,7 +637,7 @@ namespace MatchRemoveGame2NameSpace
                     {
                         if (sound.soundID == soundID)
                         {
-                            if (sound.startTime + timeSlotLimit > currentMilliseconds)
+                            if (sound.startTime > timeSlotLimit)
                             {
                                 countSoundsInSlot++;
                             }

@@ -295,7 +295,7 @@ namespace MatchRemoveGame2NameSpace
 
             //Version
             spriteBatch.DrawString(ScreenManager.titleFont, "V1.0", new Vector2(140, 627) +
-                Global.GetStringDrawPosition("v 1.0", ScreenManager.titleFont),
+                Global.GetStringDrawPosition("V1.0", ScreenManager.titleFont) * 0.5f,
                 new Color(48, 48, 48) * TransitionAlpha,
                 0, Vector2.Zero, 0.5f, 
                 SpriteEffects.None, 0);

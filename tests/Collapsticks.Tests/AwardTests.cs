@@ -115,6 +115,17 @@ namespace Collapsticks.Tests
             Assert.Same(awards, game.Screens.Last());
         }
 
+        // Clearing a pack without a badge (pack 0, levels saved on the phone) gives a certificate with no medal.
+        [Fact]
+        public void ACertificateWithoutABadgeComesUp()
+        {
+            AwardPopupScreen popup = new AwardPopupScreen(0, 10);
+            ScreenSteps.Show(game, popup);
+            game.Frames(20);
+            Assert.Same(popup, game.Screens.Last());
+            game.Do(() => game.LevelHandler.clearScores());
+        }
+
         [Fact]
         public void DroppingThe500thMatchOpensItsCertificateDuringPlay()
         {

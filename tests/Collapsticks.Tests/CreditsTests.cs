@@ -39,8 +39,11 @@ namespace Collapsticks.Tests
             return screen;
         }
 
-        [Fact]
-        public void ClearingTheLastLevelWithAllOthersClearedRunsTheCreditsThenTheLevelClearedPopup()
+        // A tap or Back ends the credits.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ClearingTheLastLevelWithAllOthersClearedRunsTheCreditsThenTheLevelClearedPopup(bool back)
         {
             // The trial holds packs 1 and 6: 39 of their levels are cleared, 1-20 is left.
             Clear(1, 1, 6);
@@ -52,7 +55,10 @@ namespace Collapsticks.Tests
             CreditsScreen credits = Assert.IsType<CreditsScreen>(game.Screens.Last());
             Assert.NotEmpty(GameFixture.Field<System.Collections.IList>(credits, "creditsObjectList"));
 
-            game.Tap(240, 400);
+            if (back)
+                game.Back();
+            else
+                game.Tap(240, 400);
             game.Frames(5);
             Assert.Empty(game.Screens.OfType<CreditsScreen>());
             Assert.IsType<LevelClearedScreen>(game.Screens.Last());

@@ -138,6 +138,20 @@ namespace Collapsticks.Tests
             Assert.Equal(0, game.Best(1, 3));
         }
 
+        // A flick given animation frames ends on its last frame at the path's end, where the frames fall past its duration.
+        [Fact]
+        public void AFlickAnimationEndsOnItsLastFrameAtThePathsEnd()
+        {
+            GameplayScreen screen = game.Play(1, 3);
+            MatchRemoveGame2NameSpace.Screens.GamePlayScreen.Match match = game.Do(() => screen.level.matches[0]);
+            Vector2 start = game.At(screen, 0), end = new Vector2(420, 100);
+
+            game.Do(() => match.Flicked(start, start, end, end, 0, 100, 0f, 0f, (s, e) => { }, GameplayScreen.burnTexture));
+            game.Until(() => GameFixture.Field<int>(match, "anim_elapsed") >= 100, 20, 1);
+            Assert.InRange(Vector2.Distance(end, game.Do(() => GameFixture.Field<Vector2>(match, "anim_position"))), 0f, 0.01f);
+            game.Until(() => match.IsRemoved(), 5, 1);
+        }
+
         [Fact]
         public void AMatchLetGoAwayFromTheBoxOrFlickedSlowlyStays()
         {

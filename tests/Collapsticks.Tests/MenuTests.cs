@@ -73,6 +73,10 @@ namespace Collapsticks.Tests
             GameplayScreen play = game.UntilOnlyScreen<GameplayScreen>(150);
             Assert.Equal(new[] { 1, 3 }, game.Do(() => new[] { play.packNum, play.levelNum }));
 
+            // Pack 0 (levels saved on the phone) has no label.
+            ScreenSteps.Show(game, new LevelSelectionScreen(0));
+            Assert.All(game.Do(() => ScreenSteps.Buttons(game.TopScreen)).Cast<LevelButton>(), b => Assert.True(b.Locked));
+
             ScreenSteps.Show(game, new LevelSelectionScreen(1));
             game.Back();
             game.UntilOnlyScreen<LevelPackSelectionScreen>(150);

@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using MatchRemoveGame2NameSpace;
 using Xunit;
@@ -46,6 +48,26 @@ namespace Collapsticks.Tests
                 Assert.Equal(player, list.playerid);
                 Assert.Equal(120, list.scores.Count);
             });
+        }
+
+        // A score file cut short can't be read: the game starts over, and keeps the file aside.
+        [Fact]
+        public void AnUnreadableScoreFileIsKeptAsideNotOverwritten()
+        {
+            game.Do(() => game.LevelHandler.setScore(1, 1, 3));
+            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+            string saved;
+            using (StreamReader reader = new StreamReader(store.OpenFile("highscores.xml", FileMode.Open)))
+                saved = reader.ReadToEnd();
+            string cut = saved.Substring(0, saved.Length / 2);
+            using (StreamWriter writer = new StreamWriter(store.OpenFile("highscores.xml", FileMode.Create)))
+                writer.Write(cut);
+
+            game.Restart();
+
+            Assert.Equal(0, game.Do(() => game.LevelHandler.packScores(1)[0]));
+            using (StreamReader reader = new StreamReader(store.OpenFile("highscores_unreadable.xml", FileMode.Open)))
+                Assert.Equal(cut, reader.ReadToEnd());
         }
 
         [Fact]

@@ -487,6 +487,13 @@ namespace MatchRemoveGame2NameSpace
 
             Guide.IsScreenSaverEnabled = true;
 
+            backgroundTexture.Dispose();
+            if (packNum == 4)
+            {
+                foregroundTexture.Dispose();
+                foregroundTexture2.Dispose();
+            }
+
             content.Unload();
         }
 
@@ -553,7 +560,7 @@ namespace MatchRemoveGame2NameSpace
 
                 if (level.objects[i].type == 10)
                 {
-                    objectTexture[10] = diceTexture[random.Next(0, 5)];
+                    objectTexture[10] = diceTexture[random.Next(0, 6)];
                 }
                 
 
@@ -737,7 +744,7 @@ namespace MatchRemoveGame2NameSpace
                 if (packNum == 4 && random.Next(0, 20) == 0)
                 {
                     int x = numberOfObjects;
-                    int which = random.Next(0, 6);
+                    int which = random.Next(0, 7);
                     int pos = 0;
                     switch (which)
                     {

@@ -160,7 +160,8 @@ namespace MatchRemoveGame2NameSpace.Screens
             batch.Begin();
 
             batch.Draw(backgroundMenuTexture, destinationRec, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
-            batch.Draw(labelTexture, new Vector2(370, 44), labelTexture.Bounds, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
+            if (labelTexture != null)
+                batch.Draw(labelTexture, new Vector2(370, 44), labelTexture.Bounds, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
             batch.DrawString(ScreenManager.titleFont, packName, new Vector2(210, 79) - packNameSize / 2f, new Color(161, 162, 167) * TransitionAlpha);
 
             foreach (LevelButton lButton in MenuButtons)

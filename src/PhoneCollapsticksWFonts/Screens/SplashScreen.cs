@@ -202,6 +202,8 @@ namespace MatchRemoveGame2NameSpace
 
 		public override void Unload()
 		{
+			content.Unload();
+			backgroundTexture.Dispose();
 			base.Unload();
 		}
 
@@ -495,7 +497,8 @@ namespace MatchRemoveGame2NameSpace
 			
 			creditsObjectList.Clear();
 			
-			bottom.Remove();
+			if (bottom != null)
+				bottom.Remove();
 			
 			ScreenManager.AddScreen(new PhoneMainMenuScreen(), null);
 			

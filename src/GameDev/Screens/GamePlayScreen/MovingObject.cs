@@ -110,7 +110,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 					Global.ToMeter(new Vector2(-22, 13) ),
 					Global.ToMeter(new Vector2(-39, 6) )
 				};
-				body = BodyFactory.CreateBody(world, Global.ToMeter(new Vector2(this.x, this.y)), this);
+				body.Position = Global.ToMeter(new Vector2(this.x, this.y));
 				Vertices textureVertices = new Vertices(vertices);
 				PolygonShape polygon = new PolygonShape(textureVertices, 0f);
 				polygon.Density = 100000.0f;
@@ -303,7 +303,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 				if (bugSoundInstance.State == SoundState.Stopped)
 				{
 					bugSoundInstance.IsLooped = true;
-					if (paused != 0)
+					if (paused == 0)
 					bugSoundInstance.Play();
 
 				}
@@ -441,9 +441,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
 			bool isMatchInFront = false;
 			var contact = sensor.ContactList;
-			while(contact != null && contact.Next != null)
+			while(contact != null)
 			{
-				if (contact.Next.Contact.FixtureB.Body.UserData.GetType() == typeof(Match))
+				if (contact.Contact.FixtureB.Body.UserData.GetType() == typeof(Match))
 					isMatchInFront = true;
 
 				contact = contact.Next;
@@ -451,7 +451,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
 			if (type == 2 && isMatchInFront == false)
 			{
-				new_velocity = random.Next(1, 2);
+				new_velocity = random.Next(1, 3);
 
 				turn = random.Next(-3, 3)/10f;
 
@@ -489,6 +489,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 			body.BodyType = BodyType.Static;
 			body.IsStatic = true;
 			body.UserData = this;
+			body.OnCollision += Body_OnCollision;
 
 			GameplayScreen.world.ProcessChanges();
 		}

@@ -163,9 +163,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
                 Vertices pencilMiddle = PolygonTools.CreateRectangle(Global.ToMeter(250) / 2, Global.ToMeter(20) / 2, Global.ToMeter(new Vector2(0, 0)), 0);
                 PolygonShape pencilMiddleShape = new PolygonShape(pencilMiddle, 0);
-                body.CreateFixture(pencilMiddleShape);
-                pencilTipFixture.Restitution = 0.2f;
-                pencilTipFixture.Friction = 0.3f;
+                Fixture pencilMiddleFixture = body.CreateFixture(pencilMiddleShape);
+                pencilMiddleFixture.Restitution = 0.2f;
+                pencilMiddleFixture.Friction = 0.3f;
 
                 Vertices pencilEraser = PolygonTools.CreateRectangle(Global.ToMeter(40) / 2, Global.ToMeter(20) / 2, Global.ToMeter(new Vector2(145, 0)), 0);
                 PolygonShape pencilEraserShape = new PolygonShape(pencilEraser, 0);
@@ -202,8 +202,8 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 Vertices vertices2 = PolygonTools.CreateRectangle(Global.ToMeter(9) / 2, Global.ToMeter(48) / 2, Global.ToMeter(new Vector2(91, 0)), 0);
                 PolygonShape polygon2 = new PolygonShape(vertices2, 0);
                 Fixture polygonFixture2 = body.CreateFixture(polygon2);
-                polygonFixture1.Friction = 0.01f;
-                polygonFixture1.Restitution = 0.5f;
+                polygonFixture2.Friction = 0.01f;
+                polygonFixture2.Restitution = 0.5f;
 
                 Vector2[] vertices = new Vector2[] { Global.ToMeter(new Vector2(77, -14)), Global.ToMeter(new Vector2(118, -16)), Global.ToMeter(new Vector2(118, 16)), Global.ToMeter(new Vector2(77, 14)) };
                 Vertices oilCup = new Vertices(vertices);

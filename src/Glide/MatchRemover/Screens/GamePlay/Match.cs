@@ -554,7 +554,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                     ClearAnimEndEvent();
                 }
                 else
-                    anim_elapsed += gameTime.ElapsedGameTime.Milliseconds;
+                    anim_elapsed = Math.Min(anim_elapsed + gameTime.ElapsedGameTime.Milliseconds, anim_duration);
             }
             else if (matchState == MatchStates.Flicked)
             {
@@ -568,7 +568,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 {
                     if (anim_elapsed >= 0)
                     {
-                        anim_elapsed += gameTime.ElapsedGameTime.Milliseconds;
+                        anim_elapsed = Math.Min(anim_elapsed + gameTime.ElapsedGameTime.Milliseconds, anim_duration);
                         float t = (float)anim_elapsed / (float)anim_duration;
                         anim_position = GetBezierPathPoint(t, anim_path_start, anim_path_waypoint1, anim_path_waypoint2, anim_path_end);
                         anim_rotation = anim_rotation_start + (float)Math.Pow(t, .7) * (anim_rotation_end - anim_rotation_start);

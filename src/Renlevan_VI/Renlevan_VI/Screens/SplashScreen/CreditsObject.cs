@@ -194,7 +194,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                     texture = new Texture2D[1];
                     shadowTexture = new Texture2D[1];
                     texture[0] = content.Load<Texture2D>("graphics/test_tube_cyan");
-                    shadowTexture[0] = content.Load<Texture2D>("graphics/test_tube_cyan");
+                    shadowTexture[0] = content.Load<Texture2D>("graphics/test_tube_shadow");
 
                     width = texture[0].Width;
                     break;
@@ -217,7 +217,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                 case Type.Dice:
                     texture = new Texture2D[1];
                     shadowTexture = new Texture2D[1];
-                    texture[0] = content.Load<Texture2D>("graphics/dice_" + random.Next(1, 6));
+                    texture[0] = content.Load<Texture2D>("graphics/dice_" + random.Next(1, 7));
                     shadowTexture[0] = content.Load<Texture2D>("graphics/dice_shadow");
 
                     width = texture[0].Width;
@@ -431,9 +431,9 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
 
                         Vertices cap = PolygonTools.CreateRectangle(Global.ToMeter(9) / 2.0f, Global.ToMeter(48) / 2.0f, Global.ToMeter(new Vector2(91f, 0f)));
                         PolygonShape capShape = new PolygonShape(cap, 0.7f);
-                        body.CreateFixture(capShape);
-                        rectangleFixture.Friction = 0.01f;
-                        rectangleFixture.Restitution = 0.5f;
+                        Fixture capFixture = body.CreateFixture(capShape);
+                        capFixture.Friction = 0.01f;
+                        capFixture.Restitution = 0.5f;
 
                         Vector2[] triangleArray = new Vector2[4];
                         triangleArray[0] = Global.ToMeter(new Vector2(77, -14));
@@ -466,9 +466,9 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
 
                         Vertices cap = PolygonTools.CreateRectangle(Global.ToMeter(9) / 2.0f, Global.ToMeter(48) / 2.0f, Global.ToMeter(new Vector2(91f, 0f)));
                         PolygonShape capShape = new PolygonShape(cap, 0.7f);
-                        body.CreateFixture(capShape);
-                        rectangleFixture.Friction = 0.01f;
-                        rectangleFixture.Restitution = 0.5f;
+                        Fixture capFixture = body.CreateFixture(capShape);
+                        capFixture.Friction = 0.01f;
+                        capFixture.Restitution = 0.5f;
 
                         Vector2[] triangleArray = new Vector2[4];
                         triangleArray[0] = Global.ToMeter(new Vector2(77, -14));
@@ -504,7 +504,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                     }
                     break;
                 case Type.Bug:
-                    body = BodyFactory.CreateCircle(world, Global.ToMeter(width), 0.05f);
+                    body = BodyFactory.CreateCircle(world, Global.ToMeter(width / 2), 0.05f);
                     body.Restitution = 0.2f;
                     body.Friction = 0.5f;
                     break;

@@ -157,6 +157,8 @@ namespace MatchRemoveGame2NameSpace
 
         public override void Unload()
         {
+            content.Unload();
+            backgroundTexture.Dispose();
             base.Unload();
         }
 
@@ -456,7 +458,7 @@ namespace MatchRemoveGame2NameSpace
         /// </summary>
         protected void OnCancel()
         {
-            ScreenManager.Game.Exit();
+            exitScreen = true;
         }
 
         /// <summary>
