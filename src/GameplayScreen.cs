@@ -1097,7 +1097,7 @@ namespace MatchRemoveGame2NameSpace
                     if (sample.GestureType == GestureType.Flick)
                     {
                         vector = sample.Delta;
-                        if (new Vector2(vector.X, vector.Y).Length() > 1000)
+                        if (vector.Length() > 1000)
                             flicked = true;
                     }
                 }
