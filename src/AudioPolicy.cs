@@ -157,7 +157,7 @@ namespace MatchRemoveGame2NameSpace
             MediaPlayer.IsMuted = !this.soundState;
 
             //Add event listener
-            MediaPlayer.MediaStateChanged += new EventHandler<EventArgs>(this._AudioPolicy_MediaStateChanged);
+            MediaPlayer.MediaStateChanged += new EventHandler<EventArgs>(this.MediaPlayer_MediaStateChanged);
 
             if (!this.mpActive)
             {
@@ -226,9 +226,9 @@ namespace MatchRemoveGame2NameSpace
                 //Check if we can play any queued sounds
                 if (checkQueue && queuedSoundList.Count > 0)
                 {
-                    if (_AudioPolicy_SoundAllowed(queuedSoundList[0].ID))
+                    if (SoundAllowed(queuedSoundList[0].ID))
                     {
-                        _AudioPolicy_PlaySound(queuedSoundList[0], 1.0f, 0.0f);
+                        PlaySound(queuedSoundList[0], 1.0f, 0.0f);
                         queuedSoundList.RemoveAt(0);
                     }
                 }
@@ -404,7 +404,7 @@ namespace MatchRemoveGame2NameSpace
 
                 if (!mustPlayNow)
                 {
-                    tryToPlay = this._AudioPolicy_SoundAllowed(soundID);
+                    tryToPlay = this.SoundAllowed(soundID);
                 }
 
                 if (tryToPlay || allowQueue)
@@ -412,13 +412,13 @@ namespace MatchRemoveGame2NameSpace
                     SoundItem soundItem = null;
 
                     //Retrieve sound
-                    soundItem = this._AudioPolicy_FindSoundInLoadedSounds(soundID);
+                    soundItem = this.FindSoundInLoadedSounds(soundID);
 
                     if (soundItem != null)
                     {
                         if (tryToPlay)
                         {
-                            this._AudioPolicy_PlaySound(soundItem, volume, pan);
+                            this.PlaySound(soundItem, volume, pan);
                         }
                         else
                         {
@@ -538,7 +538,7 @@ namespace MatchRemoveGame2NameSpace
             int duration = 0;
 
             //Retrieve sound data
-            item = _AudioPolicy_FindSoundInLoadedSounds(soundID);
+            item = FindSoundInLoadedSounds(soundID);
 
             if (item != null)
             {
@@ -559,7 +559,7 @@ namespace MatchRemoveGame2NameSpace
             SoundEffectInstance instance = null;
             SoundItem item = null;
 
-            item = _AudioPolicy_FindSoundInLoadedSounds(soundID);
+            item = FindSoundInLoadedSounds(soundID);
 
             if (item != null)
             {
@@ -602,7 +602,7 @@ namespace MatchRemoveGame2NameSpace
         /// </summary>
         /// <param name="soundID">The SoundID</param>
         /// <returns>True or false</returns>
-        private bool _AudioPolicy_SoundAllowed(int soundID)
+        private bool SoundAllowed(int soundID)
         {
             bool allowed = false;
 
@@ -659,7 +659,7 @@ namespace MatchRemoveGame2NameSpace
         /// </summary>
         /// <param name="soundID">The SoundID</param>
         /// <returns>SoundItem</returns>
-        private SoundItem _AudioPolicy_FindSoundInLoadedSounds(int soundID)
+        private SoundItem FindSoundInLoadedSounds(int soundID)
         {
             SoundItem itemFound = null;
 
@@ -681,7 +681,7 @@ namespace MatchRemoveGame2NameSpace
         /// <param name="soundItem">A SoundItem retrieved from one of the loaded sounds</param>
         /// <param name="volume">A float between 0.0(silent) and 1.0(full volume)</param>
         /// <param name="pan">A float between -1.0(left) and 1.0(right)</param>
-        private void _AudioPolicy_PlaySound(SoundItem soundItem, float volume, float pan)
+        private void PlaySound(SoundItem soundItem, float volume, float pan)
         {
             bool added = false;
 
@@ -713,7 +713,7 @@ namespace MatchRemoveGame2NameSpace
         /// </summary>
         /// <param name="sender">Song</param>
         /// <param name="e">EventArgs</param>
-        private void _AudioPolicy_MediaStateChanged(object sender, EventArgs e)
+        private void MediaPlayer_MediaStateChanged(object sender, EventArgs e)
         {
             if (MediaPlayer.State == MediaState.Stopped || MediaPlayer.State == MediaState.Paused)
             {
