@@ -284,7 +284,7 @@ namespace MatchRemoveGame2NameSpace
         /// Defines content manager to use when loading sounds
         /// </summary>
         /// <param name="content">A ContentManager, a Memory content manager can also be sent</param>
-        public void SetContenManager(ContentManager content)
+        public void SetContentManager(ContentManager content)
         {
             contentManager = content;
         }
