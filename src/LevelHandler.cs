@@ -157,7 +157,7 @@ namespace MatchRemoveGame2NameSpace
       {
           if (packNum == 0)
           {
-              List<GamePlayScreen.LevelInfo> laddata = new List<GamePlayScreen.LevelInfo>();
+              List<GamePlayScreen.LevelInfo> levels = new List<GamePlayScreen.LevelInfo>();
 
               IsolatedStorageFile isoFile = IsolatedStorageFile.GetUserStoreForApplication();
               string[] files = isoFile.GetFileNames("level_*.xml");
@@ -167,10 +167,10 @@ namespace MatchRemoveGame2NameSpace
                   GamePlayScreen.LevelInfo levInfo = new GamePlayScreen.LevelInfo();
                   levInfo.name = editorfile;
 
-                  laddata.Add(levInfo);
+                  levels.Add(levInfo);
 
               }
-              return laddata;
+              return levels;
           }
           else {
               GamePlayScreen.LevelPack pack;
@@ -209,17 +209,17 @@ namespace MatchRemoveGame2NameSpace
           if (isoFile.FileExists(editorFile))
           {
               Stream fileStream = new IsolatedStorageFileStream(editorFile, FileMode.Open, isoFile);
-              using (StreamReader textReadeR = new StreamReader(fileStream))
+              using (StreamReader textReader = new StreamReader(fileStream))
               {
-                  textReadeR.ReadToEnd();
-                  textReadeR.Close();
+                  textReader.ReadToEnd();
+                  textReader.Close();
               }
 
-              using (TextReader textReadeR = new StreamReader(new IsolatedStorageFileStream(editorFile, FileMode.Open, isoFile)))
+              using (TextReader textReader = new StreamReader(new IsolatedStorageFileStream(editorFile, FileMode.Open, isoFile)))
               {
                   XmlSerializer deserializer = new XmlSerializer(typeof(GamePlayScreen.Level));
-                  level = (GamePlayScreen.Level)deserializer.Deserialize(textReadeR);
-                  textReadeR.Close();
+                  level = (GamePlayScreen.Level)deserializer.Deserialize(textReader);
+                  textReader.Close();
               }
 
           }
@@ -280,10 +280,10 @@ namespace MatchRemoveGame2NameSpace
           {
 
               string nr = System.Text.RegularExpressions.Regex.Match(editorfile, @"\d+").Value;
-              int intnr = int.Parse(nr);
+              int levelNumber = int.Parse(nr);
 
-              if (intnr >= number)
-                  number = intnr + 1;
+              if (levelNumber >= number)
+                  number = levelNumber + 1;
 
           }
 
