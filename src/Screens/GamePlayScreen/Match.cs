@@ -307,7 +307,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 Vector2 fa = fixtureA.Body.GetLinearVelocityFromLocalPoint(point.LocalPoint);
                 Vector2 fb = fixtureB.Body.GetLinearVelocityFromLocalPoint(point.LocalPoint);
                 linearVelocity = Math.Abs((fb - fa).Length()); 
-                float igCol = 4f;
+                float soundVelocityThreshold = 4f;
 
                 int sound = 0;
                 bool loop = false;
@@ -318,9 +318,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                     sound = matchSoundID;
                     Match match2 = (Match)objectB;
                     match2.collisionSound = true;
-                    float av = Math.Abs(angularVelocity-match2.angularVelocity);
-                    if (av > .5)
-                        stuff = av;
+                    float angularVelocityDifference = Math.Abs(angularVelocity-match2.angularVelocity);
+                    if (angularVelocityDifference > .5)
+                        stuff = angularVelocityDifference;
                 }
                 else if (objectB.GetType() == typeof(Floor))
                 {
@@ -367,7 +367,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                             else
                             {
                                 sound = glassSoundID;
-                                igCol = 10f;
+                                soundVelocityThreshold = 10f;
                             }
                             break;
                         case 5:// Pipe
@@ -400,7 +400,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                             sound = woodSoundID;
                             break;
                         case 2:// Weight Swing
-                            igCol = 4f;
+                            soundVelocityThreshold = 4f;
                             sound = metalSoundID;
                             break;
                     }
@@ -422,7 +422,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 // Play only when a minimum speed is established.
                 float volume = MathHelper.Clamp((float)linearVelocity / 10f, 0f, 1f);
                 float pitch = 0f;
-                if (linearVelocity > igCol)
+                if (linearVelocity > soundVelocityThreshold)
                 {
                     if (sound != 0) // Only play when a valid sound is found.
                         audioPolicy.PlaySound(sound, volume, pitch, doNotQueue, loop);
