@@ -169,7 +169,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 Global.ToMeter(width) / 2,
                 Global.ToMeter(height) / 2,
                 Global.ToMeter(centroid),
-                (float)0.0f);	// Create 4 corner vertices, rotated by 0.
+                0.0f);	// Create 4 corner vertices, rotated by 0.
             PolygonShape shape = new PolygonShape(bodyVerts, matchDensity);	// Create the match body polygon shape.
             Fixture matchTopFixture = matchBody.CreateFixture(shape);
             matchTopFixture.Restitution = 0.2f;				// Set the match restitution.
@@ -177,7 +177,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
             width += 2;
             height = 14;
-            centroid = new Vector2(0, (float)-1f * (((normalTexture.Height-8) / 2))+5);
+            centroid = new Vector2(0, -1f * (((normalTexture.Height-8) / 2))+5);
             matchDensity = 2.002f;
             // Matchbox collider
             CircleShape circleShape = new CircleShape(Global.ToMeter(width) / 2, matchDensity);
@@ -420,7 +420,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
                 linearVelocity *= stuff; // Scale by angular velocity.
                 // Play only when a minimum speed is established.
-                float volume = MathHelper.Clamp((float)linearVelocity / 10f, 0f, 1f);
+                float volume = MathHelper.Clamp(linearVelocity / 10f, 0f, 1f);
                 float pitch = 0f;
                 if (linearVelocity > soundVelocityThreshold)
                 {

@@ -292,7 +292,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 				if (dist > 650)
 					dist = 650;
 
-				float pan = ((float)currPos.X + 100) / ((480 + 200) / 2) - 1;
+				float pan = (currPos.X + 100) / ((480 + 200) / 2) - 1;
 
 
 				bugSoundInstance.Volume = (650 - dist) / 1000;
@@ -395,8 +395,8 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 			// Prevent teh MovingObject to collide itself
 			if (fixtureA.Body.UserData != null && fixtureB.Body.UserData != null) {
 				// Remove collition with yhe same class object
-				var objA = (object)fixtureA.Body.UserData;
-				var objB = (object)fixtureB.Body.UserData;
+				var objA = fixtureA.Body.UserData;
+				var objB = fixtureB.Body.UserData;
 
 				if (objA == objB) {
 					return false;

@@ -242,7 +242,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             }
             else if (type == 8 || type == 9)///for both Circle Small and Big
             {
-                float objectRadius = Global.ToMeter((float)width / 2);
+                float objectRadius = Global.ToMeter(width / 2);
                 body = BodyFactory.CreateCircle(world, objectRadius, 0, Global.ToMeter(new Vector2(x, y)), this);
 
                 body.Restitution = 0.5f;
@@ -341,17 +341,17 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                     Vector2 translateVec = Vector2.Zero;
 
                     //for back block
-                    translateVec.X = Global.ToMeter((float)((objectWidth - width) / -2));
+                    translateVec.X = Global.ToMeter((objectWidth - width) / -2);
                     PolygonShape pentip = (PolygonShape)body.FixtureList[0].Shape;
                     pentip.Vertices.Translate(ref translateVec);
 
                     //for eraser1 block
-                    translateVec.X = Global.ToMeter((float)((objectWidth - width) / 2));
+                    translateVec.X = Global.ToMeter((objectWidth - width) / 2);
                     pentip = (PolygonShape)body.FixtureList[2].Shape;
                     pentip.Vertices.Translate(ref translateVec);
 
                     //for eraser2 block
-                    translateVec.X = Global.ToMeter((float)((objectWidth - width) / 2));
+                    translateVec.X = Global.ToMeter((objectWidth - width) / 2);
                     pentip = (PolygonShape)body.FixtureList[3].Shape;
                     pentip.Vertices.Translate(ref translateVec);
 
