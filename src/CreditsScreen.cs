@@ -195,7 +195,7 @@ namespace MatchRemoveGame2NameSpace
                 float elapsedPhysicsSeconds = this.elapsedPhysicsTime * 0.001f;
                 if (this.slowMotionCurve > 0)
                 {
-                    this.world.Step((float)elapsedPhysicsSeconds);
+                    this.world.Step(elapsedPhysicsSeconds);
                 }
 
                 // Remove details that have gone out of the screen
