@@ -42,12 +42,12 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
 
             float objectWidth = 960;
             float objectHeight = 52;
-            Vector2 cornerPosition = new Vector2(0, 0);
-            float objectRotation = 0;
+            Vector2 centerPosition = new Vector2(0, 0);
+            float objectDensity = 0;
             Vertices vertices;
 
-            vertices = PolygonTools.CreateRectangle(Global.ToMeter(objectWidth) / 2, Global.ToMeter(objectHeight) / 2, Global.ToMeter(cornerPosition), 0);
-            PolygonShape shape = new PolygonShape(vertices, objectRotation);
+            vertices = PolygonTools.CreateRectangle(Global.ToMeter(objectWidth) / 2, Global.ToMeter(objectHeight) / 2, Global.ToMeter(centerPosition), 0);
+            PolygonShape shape = new PolygonShape(vertices, objectDensity);
             Fixture fixture = body.CreateFixture(shape);
             fixture.Restitution = 0.3f;
             fixture.Friction = 0.15f;
