@@ -64,7 +64,7 @@ namespace MatchRemoveGame2NameSpace
             menuButtons = new List<Button>();
         }
         #endregion
-        #region LoaD / Unload
+        #region Load / Unload
         public override void Activate(bool instancePreserved)
         {
             audioPolicy = ScreenManager.Game.Services.GetService(typeof(IAudioPolicy)) as IAudioPolicy;

@@ -81,7 +81,7 @@ namespace MatchRemoveGame2NameSpace
             IsSerializable = false;
         }
 
-        #region LoaD / Unload / Exit
+        #region Load / Unload / Exit
         public override void Activate(bool instancePreserved)
         {
             base.Activate(instancePreserved);
