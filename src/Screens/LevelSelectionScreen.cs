@@ -94,7 +94,7 @@ namespace MatchRemoveGame2NameSpace.Screens
 
             for (int i = 0; i < 20; i++)
             {
-                int yPos = 120 + (int)i / 2 * 61;
+                int yPos = 120 + i / 2 * 61;
                 int xPos = 20 + (i % 2) * 230;
                 int score;
                 bool locked = false;
