@@ -272,8 +272,8 @@ namespace MatchRemoveGame2NameSpace
                     int music = audioPolicy.LoadSound("Matches_award_fanfare");
                     audioPolicy.PlaySound(music, 1.0f, 0, false, true);
 
-                    ILevelHandler lh = ScreenManager.Game.Services.GetService(typeof(ILevelHandler)) as ILevelHandler;
-                    lh.updateHighscores(0, 0, 0);
+                    ILevelHandler handler = ScreenManager.Game.Services.GetService(typeof(ILevelHandler)) as ILevelHandler;
+                    handler.updateHighscores(0, 0, 0);
                 }
             }
         }

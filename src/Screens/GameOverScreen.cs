@@ -33,11 +33,11 @@ namespace MatchRemoveGame2NameSpace.Screens
 
         public override void Activate(bool instancePreserved)
         {
-            ILevelHandler s = ScreenManager.Game.Services.GetService(typeof(ILevelHandler)) as ILevelHandler;
-            List<GamePlayScreen.PackInfo> packInfoList = s.packData();
+            ILevelHandler levelHandler = ScreenManager.Game.Services.GetService(typeof(ILevelHandler)) as ILevelHandler;
+            List<GamePlayScreen.PackInfo> packInfoList = levelHandler.packData();
             int packCount = packInfoList.Count;
 
-            if (s == null)
+            if (levelHandler == null)
                 throw new InvalidOperationException("Game.Services must contain an IScreenFactory in order to activate the ScreenManager.");
         
             if (!instancePreserved)
@@ -55,47 +55,47 @@ namespace MatchRemoveGame2NameSpace.Screens
                 {
                     case 0:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_matches_500");
-                        if (s.getScoreList().matchesDropped >= 500)
+                        if (levelHandler.getScoreList().matchesDropped >= 500)
                             medalAwarded[i] = true;
                         break;
                     case 1:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_matches_1000");
-                        if (s.getScoreList().matchesDropped >= 1000)
+                        if (levelHandler.getScoreList().matchesDropped >= 1000)
                             medalAwarded[i] = true;
                         break;
                     case 2:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_matches_5000");
-                        if (s.getScoreList().matchesDropped >= 5000)
+                        if (levelHandler.getScoreList().matchesDropped >= 5000)
                             medalAwarded[i] = true;
                         break;
                     case 3:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_games_100");
-                        if (s.getScoreList().totalPlayed >= 100)
+                        if (levelHandler.getScoreList().totalPlayed >= 100)
                             medalAwarded[i] = true;
                         break;
                     case 4:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_games_500");
-                        if (s.getScoreList().totalPlayed >= 500)
+                        if (levelHandler.getScoreList().totalPlayed >= 500)
                             medalAwarded[i] = true;
                         break;
                     case 5:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_games_1000");
-                        if (s.getScoreList().totalPlayed >= 1000)
+                        if (levelHandler.getScoreList().totalPlayed >= 1000)
                             medalAwarded[i] = true;
                         break;
                     case 6:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_burned_matches");
-                        if (s.getScoreList().matchesBurned >= 100)
+                        if (levelHandler.getScoreList().matchesBurned >= 100)
                             medalAwarded[i] = true;
                         break;
                     case 7:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_dropped_diamonds");
-                        if (s.getScoreList().diamondsDropped >= 100)
+                        if (levelHandler.getScoreList().diamondsDropped >= 100)
                             medalAwarded[i] = true;
                         break;
                     case 8:
                         medalTexture[i] = content.Load<Texture2D>("graphics/badge_persistence");
-                        medalAwarded[i] = s.getScoreList().persistencyAward;
+                        medalAwarded[i] = levelHandler.getScoreList().persistencyAward;
                         break;
                 }
             }
