@@ -312,7 +312,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 int sound = 0;
                 bool loop = false;
                 bool doNotQueue = false;
-                float stuff = angularVelocity > .5 ? angularVelocity : 1f;
+                float velocityScale = angularVelocity > .5 ? angularVelocity : 1f;
                 if (objectB.GetType() == typeof(Match))
                 {
                     sound = matchSoundID;
@@ -320,7 +320,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                     match2.collisionSound = true;
                     float angularVelocityDifference = Math.Abs(angularVelocity-match2.angularVelocity);
                     if (angularVelocityDifference > .5)
-                        stuff = angularVelocityDifference;
+                        velocityScale = angularVelocityDifference;
                 }
                 else if (objectB.GetType() == typeof(Floor))
                 {
@@ -418,7 +418,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                     matchBody.ResetDynamics();
                 }
 
-                linearVelocity *= stuff; // Scale by angular velocity.
+                linearVelocity *= velocityScale; // Scale by angular velocity.
                 // Play only when a minimum speed is established.
                 float volume = MathHelper.Clamp(linearVelocity / 10f, 0f, 1f);
                 float pitch = 0f;
